@@ -1,0 +1,8 @@
+namespace Lanrovia.Common.Analyze
+{
+    public class ComputeEventArg
+    {
+        public int step;
+        public double MaxElement;
+    }
+}
