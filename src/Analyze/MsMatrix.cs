@@ -169,7 +169,7 @@ namespace Lanrovia.Common.Analyze
         {
             if (dat1.Cols != dat2.Count) return null;
 
-            MsVector result = (MsVector)dat2.Clone();
+            MsVector result = new MsVector(dat1.Rows);
 
             for (int i = 0; i < dat1.Rows; i++)
             {

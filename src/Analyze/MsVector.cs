@@ -61,7 +61,9 @@ namespace Lanrovia.Common.Analyze
         /// <summary>全く同じ内容の別のベクトルを作る</summary>
         public virtual object Clone()
         {
-            return MemberwiseClone();
+            MsVector clone = (MsVector)MemberwiseClone();
+            clone._elements = (double[])_elements.Clone();
+            return clone;
         }
         /// <summary>原点から伸びるこのベクトルの大きさを求める</summary>
         public double GetDistance()

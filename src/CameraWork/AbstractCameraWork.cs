@@ -1,7 +1,6 @@
 using System;
 using CTUtilCLR;
 using Torsavia;
-using Lanrovia.Common.ModelFormats;
 using Lanrovia.Common.Song;
 using Lanrovia.Common.CommonFormats;
 using Lanrovia.Common.Model;

@@ -1,7 +1,6 @@
 using System;
 using CTUtilCLR;
 using Torsavia;
-using Lanrovia.Common.ModelFormats;
 using Lanrovia.Common.Model;
 
 namespace Lanrovia.Common.CameraWork

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CTUtilCLR;
-using Lanrovia.Common.ModelFormats;
 using System.IO;
 using Lanrovia.Common.CommonFormats;
 

@@ -1,6 +1,5 @@
 using System;
 using CTUtilCLR;
-using Lanrovia.Common.ModelFormats;
 
 namespace Lanrovia.Common.CameraWork
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-using Torsavia.Event;
 using Lanrovia.Common.DataManager;
 
 namespace Lanrovia.Common.CommonFormats

@@ -175,7 +175,7 @@ namespace Lanrovia.Common.CommonFormats
         {
             tw.WriteLine(beginTag);
 
-            Lanrovia.Common.CommonFormats.Api.SaveSettingParams(this, tw, "EditableBone Write");
+            Api.SaveSettingParams(this, tw, "EditableBone Write");
 
             tw.WriteLine(endTag);
 
@@ -196,7 +196,7 @@ namespace Lanrovia.Common.CommonFormats
                     break;
                 }
 
-                Lanrovia.Common.CommonFormats.Api.LoadSettingParams(this, readline, "EditableBone Read");
+                Api.LoadSettingParams(this, readline, "EditableBone Read");
             }
 
 
@@ -325,7 +325,7 @@ namespace Lanrovia.Common.CommonFormats
         {
             tw.WriteLine(beginTag);
 
-            Lanrovia.Common.CommonFormats.Api.SaveSettingParams(this, tw, "EditableBone Write");
+            Api.SaveSettingParams(this, tw, "EditableBone Write");
 
 
             tw.WriteLine(endTag);
@@ -346,7 +346,7 @@ namespace Lanrovia.Common.CommonFormats
                     break;
                 }
 
-                Lanrovia.Common.CommonFormats.Api.LoadSettingParams(this, readline, "EditableMaterial Read");
+                Api.LoadSettingParams(this, readline, "EditableMaterial Read");
             }
         }
     }

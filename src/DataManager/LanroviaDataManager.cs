@@ -3,7 +3,6 @@ using Lanrovia.Common.DanceMotion;
 using Lanrovia.Common.Model;
 using Lanrovia.Common.Song;
 using Lanrovia.Common.UI;
-using Lanrovia.Common.XmlSerializer;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -595,7 +595,7 @@ namespace Lanrovia.Common.Model
             {
                 if (!string.IsNullOrEmpty(Text))
                 {
-                    if (LanroviaUIResourceManager.CurrentLanguageID == LanroviaUIResourceManager.Lang.JAPANESE)
+                    if (LanroviaUIResourceManager.CurrentLanguageID == MchaLanguageID.Japanese)
                     {
                         return Text;
                     }

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using PririVel.UIControl2D;
-using Lanrovia.Common.ExportPackage;
 using Lanrovia.Common.CommonFormats;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.IO;
 using Lanrovia.Common.DataManager;
-using Lanrovia.Common.Blender.KeyFrame;
 
 namespace Lanrovia.Common.UI
 {
