@@ -12,9 +12,9 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 cp "$runner"/* tests/bin/
 cd tests/bin
 set +e
-MONO_IOMAP=all xvfb-run -a mono xunit.console.exe Lanrovia.Common.Tests.dll -noshadow "$@" | tee /tmp/lanrovia-tests.log
+MONO_IOMAP=all xvfb-run -a mono xunit.console.exe Lanrovia.Common.Tests.dll -noshadow "$@" | tee tests.log
 rc=${PIPESTATUS[0]}
 set -e
 # The plain closing line: passed and failed counts from the runner's summary.
-awk -F'[:,]' '/Total:/ {print "xunit: " ($2-$4-$6-$8) " passed, " ($4+$6) " failed"}' /tmp/lanrovia-tests.log
+awk -F'[:,]' '/Total:/ {print "xunit: " ($2-$4-$6-$8) " passed, " ($4+$6) " failed"}' tests.log
 exit $rc
