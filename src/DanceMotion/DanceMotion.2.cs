@@ -165,6 +165,7 @@ namespace Lanrovia.Common.DanceMotion
             if (dmi == null)
             {
                 dmi = factory.CreateDanceMotionInformation(model, this);
+                invDmi = dmi.CreateHorizontalInversion();
             }
         }
 

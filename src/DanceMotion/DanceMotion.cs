@@ -779,7 +779,7 @@ namespace Lanrovia.Common.DanceMotion
                 }
             }
 
-            DancePose result = new DancePose(resBones.ToArray(), resStates.ToArray(), new string[0], new SkinState[0], this.BodyPosition);
+            DancePose result = new DancePose(resBones.ToArray(), resStates.ToArray(), new string[0], new SkinState[0], new CtVector3D(-BodyPosition.X, BodyPosition.Y, BodyPosition.Z));
             result.FootState = FootState;
             if (result.FootState == DancePoseFootState.LeftOnGround) {
                 result.FootState = DancePoseFootState.RightOnGround;

@@ -84,7 +84,7 @@ namespace Lanrovia.Maker
         {
             get
             {
-                return dancePoses[0];
+                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[0] : base.FirstPose;
             }
         }
 
@@ -92,7 +92,7 @@ namespace Lanrovia.Maker
         {
             get
             {
-                return dancePoses[dancePoses.Length - 1];
+                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[dancePoses.Length - 1] : base.LastPose;
             }
         }
 
@@ -118,7 +118,7 @@ namespace Lanrovia.Maker
                 {
                     leaf.IsHorizontialInversed = horizontalArray[i];
                 }
-                if (beatTime < sum + motion.BeatCount)
+                if (beatTime < sum + motion.BeatCount || i == this.Motions.Length - 1)
                 {
                     index = i;
                     break;
