@@ -302,7 +302,7 @@ namespace Lanrovia.Common.DataManager {
 			tw.WriteLine("SongInformationName\t{0}", SongInformation.ToString());
 			tw.WriteLine("SongInformationHash\t{0}", SongInformation.FileHash);
 			if (AssignedDance != null) {
-				tw.WriteLine("AssignedDance\t{0}", CandiateDance.ToString());
+				tw.WriteLine("AssignedDance\t{0}", AssignedDance.ToString());
 			}
 			if (RecommendedStageName != null) {
 				tw.WriteLine("RecommendedStageName\t{0}", RecommendedStageName.ToString());
