@@ -348,7 +348,6 @@ namespace Lanrovia.Common.Song
                     grp.Category = curr.Category;
                 }
             }
-            grp.ChildGroup.Add(LeafBattutaGroups[LeafBattutaGroups.Count - 1]);
         }
         public Battuta GetBattuta(double currentTime)
         {

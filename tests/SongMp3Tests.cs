@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using Lanrovia.Common.Song;
+using Xunit;
+
+namespace Lanrovia.Common.Tests.Data
+{
+    public class SongMp3Tests
+    {
+        [Fact]
+        public void RegisteredMp3DecoderDecodesTo16BitPcmAtTheAskedRateAndChannels()
+        {
+            DataTestSupport.RegisterMp3Decoder();
+            var decoder = AudioDecoderManager.Manager.GetDecoder(".MP3");
+            var file = DataTestSupport.DataFile("song.mp3");
+
+            var mono = decoder.Decode(file, 1, 44100, 16);
+            var stereo = decoder.Decode(file, 2, 22050, 16);
+
+            Assert.InRange(mono.Length / 2, 44100, 44100 * 6 / 5); // a second of sound
+            Assert.InRange(stereo.Length / 4, mono.Length / 4 - 1, mono.Length / 4 + 1);
+            var peak = Enumerable.Range(0, mono.Length / 2).Max(i => Math.Abs((int)BitConverter.ToInt16(mono, i * 2)));
+            Assert.InRange(peak, 4000, 16000); // the encoded sine's amplitude is 8000
+            Assert.Null(decoder.Decode(Path.ChangeExtension(file, ".wav"), 1, 44100, 16));
+            var dir = DataTestSupport.NewTempDir();
+            File.WriteAllBytes(Path.Combine(dir, "broken.mp3"), new byte[300]);
+            Assert.Null(decoder.Decode(Path.Combine(dir, "broken.mp3"), 1, 44100, 16));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void InformationComesFromId3TagsElseTheFileName()
+        {
+            var decoder = new Mp3AudioDecoder();
+            var dir = DataTestSupport.NewTempDir();
+            var plain = Path.Combine(dir, "plain tune.mp3");
+            File.WriteAllBytes(plain, new byte[300]);
+
+            var infos = new[] { DataTestSupport.DataFile("song.mp3"), DataTestSupport.DataFile("v1.mp3"), plain }.Select(decoder.LoadInformation);
+
+            Assert.Equal(new[] { ("Test Song", "Lanrovia Tester", "Test Album"), ("V1 Title", "V1 Artist", "V1 Album"), ("plain tune", "", "") },
+                infos.Select(i => (i.Title, i.Artist, i.Album)));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void Id3TagIsReadFromVersion1OrVersion2ElseNull()
+        {
+            var dir = DataTestSupport.NewTempDir();
+            File.WriteAllBytes(Path.Combine(dir, "none.mp3"), new byte[300]);
+            File.WriteAllBytes(Path.Combine(dir, "short.mp3"), new byte[10]);
+
+            var v1 = ID3Tag.FromMP3File(DataTestSupport.DataFile("v1.mp3"));
+            var v2 = ID3Tag.FromMP3File(DataTestSupport.DataFile("song.mp3"));
+
+            Assert.Equal(("ID3v1", "V1 Title", "V1 Artist", "V1 Album"), (v1.Format, v1.Title, v1.Artist, v1.Album));
+            Assert.Equal(("ID3v2.3", "Test Song", "Lanrovia Tester", "Test Album"), (v2.Format, v2.Title, v2.Artist, v2.Album));
+            Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "none.mp3")));
+            Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "short.mp3")));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void PlayableMp3FileHasItsTagsCutOff()
+        {
+            var dir = DataTestSupport.NewTempDir();
+            var song = File.ReadAllBytes(DataTestSupport.DataFile("song.mp3"));
+            var v1 = DataTestSupport.DataFile("v1.mp3");
+            var both = Path.Combine(dir, "both.mp3");
+            File.WriteAllBytes(both, song.Concat(File.ReadAllBytes(v1).Skip((int)new FileInfo(v1).Length - 128)).ToArray());
+            int tagEnd = 10 + (song[8] << 7) + song[9];
+
+            var playable = Mp3AudioDecoder.GetPlayableMP3FileName(both);
+
+            Assert.Equal(Path.Combine(Path.GetTempPath(), Mp3AudioDecoder.TmpMp3FileName), playable);
+            Assert.Equal(song.Skip(tagEnd), File.ReadAllBytes(playable));
+            Assert.Equal(v1, Mp3AudioDecoder.GetPlayableMP3FileName(v1));
+            Mp3AudioDecoder.DeleteTmpMp3File();
+            Assert.False(File.Exists(playable));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void DecoderRegistryListsAndReplacesDecodersByLowerCaseExtension()
+        {
+            var manager = AudioDecoderManager.Manager;
+            var first = new Mp3AudioDecoder();
+            var second = new Mp3AudioDecoder();
+
+            manager.RegisterAudioDecoder(".Tst5", first);
+            Assert.Contains(".tst5", manager.GetSupportedAudioFileExtensions());
+            Assert.True(manager.IsSupportedAudioFile(".TST5"));
+            manager.RegisterAudioDecoder(".tst5", second);
+            Assert.Same(second, manager.GetDecoder(".tSt5"));
+            manager.UnRegisterAudioDecoder(".TST5");
+
+            Assert.False(manager.IsSupportedAudioFile(".tst5"));
+            Assert.Null(manager.GetDecoder(".tst5"));
+        }
+    }
+}
