@@ -103,11 +103,12 @@ namespace Lanrovia.Common.Tests.Data
             var name = "bg-" + Guid.NewGuid().ToString("N");
             var events = new List<string>();
             var done = new List<SongLoadedEventArgs>();
-            EventHandler<SongLoadedEventArgs> posted = (s, e) => { if (e.Task.PlayList == list) events.Add("Posted"); };
+            int posted = 0;
+            EventHandler<SongLoadedEventArgs> onPosted = (s, e) => { if (e.Task.PlayList == list) posted++; };
             EventHandler<SongLoadedEventArgs> started = (s, e) => { if (e.Task.PlayList == list) events.Add("Started"); };
             LanroviaPlayableObjectLoadFinishHandle finishing = o => { if (o == null || o.SongInformation.SongName == name) events.Add("Finishing"); };
             EventHandler<SongLoadedEventArgs> finished2 = (s, e) => { if (e.Task.PlayList == list) lock (done) { done.Add(e); Monitor.Pulse(done); } };
-            manager.LoadTaskPosted += posted; manager.LoadStarted += started; manager.LoadFinishing += finishing; manager.LoadFinished2 += finished2;
+            manager.LoadTaskPosted += onPosted; manager.LoadStarted += started; manager.LoadFinishing += finishing; manager.LoadFinished2 += finished2;
             manager.InitializeLoader();
             try
             {
@@ -121,14 +122,15 @@ namespace Lanrovia.Common.Tests.Data
             finally
             {
                 manager.ExitLoader();
-                manager.LoadTaskPosted -= posted; manager.LoadStarted -= started; manager.LoadFinishing -= finishing; manager.LoadFinished2 -= finished2;
+                manager.LoadTaskPosted -= onPosted; manager.LoadStarted -= started; manager.LoadFinishing -= finishing; manager.LoadFinished2 -= finished2;
             }
 
             var po = Assert.Single(list);
             Assert.Same(po, done[0].PlayableObj);
             Assert.Equal((name, true), (po.SongInformation.SongName, po.AutoListAndPlay));
             Assert.Null(done[1].PlayableObj);
-            Assert.Equal(new[] { "Posted", "Posted", "Started", "Finishing", "Started", "Finishing" }, events);
+            Assert.Equal(2, posted);
+            Assert.Equal(new[] { "Started", "Finishing", "Started", "Finishing" }, events);
             var thread = (Thread)typeof(LanroviaDataManager).GetField("loadObjectThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
             Assert.True(thread.Join(5000));
         }

@@ -35,7 +35,7 @@ namespace Lanrovia.Common.Tests.Data
             AudioDecoderManager.Manager.RegisterAudioDecoder(".mp3", new Mp3AudioDecoder());
         }
 
-        /// <summary>Runs action, closing each form it opens (message boxes); returns how many were closed.</summary>
+        /// <summary>Runs action, closing each form it opens on this thread (message boxes); returns how many were closed.</summary>
         public static int CloseBoxesDuring(Action action)
         {
             int closed = 0;
@@ -43,7 +43,7 @@ namespace Lanrovia.Common.Tests.Data
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (var form in Application.OpenForms.Cast<Form>().ToArray())
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
                     {
                         form.Close();
                         closed++;
