@@ -21,7 +21,7 @@ namespace Lanrovia.Common.Tests.Data
             return dir;
         }
 
-        /// <summary>A copy of a data file in dir (made when missing).</summary>
+        /// <summary>A copy of a data file in dir (the folder is made when missing).</summary>
         public static string CopyData(string name, string dir)
         {
             Directory.CreateDirectory(dir);
