@@ -219,6 +219,8 @@ namespace Lanrovia.Common
 
         public static void WriteError(string message, Exception ex, MessageBoxIcon icon)
         {
+            WriteLog(ex == null ? message : message + Environment.NewLine + ex);
+            if (ErrorEvent != null) ErrorEvent(message, ex);
         }
 
         #endregion
