@@ -52,8 +52,9 @@ namespace Lanrovia.Common.CommonFormats
         public const string EndTag = "end_camerabarrier";
 
 
-        public void CopyFrom(ChCameraBarrier rb)
+        public override void CopyFrom(AbstractCopyableObject<ChCameraBarrier> src)
         {
+            ChCameraBarrier rb = src as ChCameraBarrier;
             this.Name = (string)rb.Name.Clone();
             this.PositionBoneIndex = rb.PositionBoneIndex;
             this.DirectionBoneIndex = rb.DirectionBoneIndex;
