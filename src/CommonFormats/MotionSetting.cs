@@ -90,6 +90,7 @@ namespace Lanrovia.Common.CommonFormats
         {
             MotionSetting ret = new MotionSetting();
             ret.settingName = this.settingName;
+            ret.isHInv = this.isHInv;
             ret.useMotionPacks.AddRange(this.useMotionPacks);
             foreach (IDanceMotionLeaf dml in this.useMotions)
             {
