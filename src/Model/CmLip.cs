@@ -634,6 +634,7 @@ namespace Lanrovia.Common.Model
 
 				this.IsSelected = lip.IsSelected;
 				this.Text = lip.Text;
+				this.englishKeyText = lip.englishKeyText;
                 enteredKeys.Clear();
                 enteredKeys.AddRange(lip.enteredKeys);
 			}
@@ -670,8 +671,8 @@ namespace Lanrovia.Common.Model
             {
                 bw.Write((int)key);
             }
-            byte keysIsNull = 0;
-            bw.Write(keysIsNull);
+            bw.Write((byte)englishKeyText.Length);
+            bw.Write(Encoding.ASCII.GetBytes(englishKeyText));
 
         }
 
@@ -688,11 +689,7 @@ namespace Lanrovia.Common.Model
                 enteredKeys.Add(key);
             }
             byte keyCnt = br.ReadByte();
-            if (keyCnt > 0)
-            {
-                int pos = (int)keyCnt;
-                br.BaseStream.Seek(pos, SeekOrigin.Current);
-            }
+            englishKeyText = Encoding.ASCII.GetString(br.ReadBytes(keyCnt));
         }
     }
 }
