@@ -12,6 +12,23 @@ namespace Lanrovia.Common.Model
         public override bool ApplyAnimation(double timeStep, IDanceModel model)
         {
             currentTime += timeStep;
+            float t = (float)currentTime;
+            foreach (CmFacialAnimationLine line in AnimationLines)
+            {
+                List<CmFacialAimationFrame> keys = line.KeyFrames;
+                if (keys.Count == 0) continue;
+                float level = t <= keys[0].FramePosition ? keys[0].Level : keys[keys.Count - 1].Level;
+                for (int i = 1; i < keys.Count && t > keys[0].FramePosition; i++)
+                {
+                    if (t < keys[i].FramePosition)
+                    {
+                        CmFacialAimationFrame a = keys[i - 1], b = keys[i];
+                        level = a.Level + (b.Level - a.Level) * (t - a.FramePosition) / (b.FramePosition - a.FramePosition);
+                        break;
+                    }
+                }
+                model.SetMorphParam(line.MorphName, level);
+            }
 
             if (currentTime > duration)
             {
