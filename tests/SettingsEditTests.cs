@@ -87,6 +87,16 @@ namespace Lanrovia.Common.Tests.Settings
             Assert.Equal("b", destBones[0].Name);
         }
 
+        [Theory]
+        [InlineData("TuneSetting\nIsEnableAutoSettingRead\tTrue\nbegin_chrigidbody\nName\ta\nend_chrigidbody\n", 1, true)]
+        [InlineData("Other\nIsEnableAutoSettingRead\tTrue\nbegin_chrigidbody\nName\ta\nend_chrigidbody\n", 0, false)]
+        public void LoadTuneSettingNeedsItsFirstLine(string text, int bodies, bool auto)
+        {
+            var setting = new ChModelTuneSetting(null, null, null, null, null, null);
+            setting.LoadTuneSetting(new System.IO.StringReader(text));
+            Assert.Equal((bodies, auto, 0), (setting.Bodys.Count, setting.IsEnableAutoSettingRead, setting.Joints.Count));
+        }
+
         class Pin : CmIPinnable { public bool IsPinned { get; set; } }
 
         [Fact]
