@@ -36,6 +36,11 @@ namespace Lanrovia.Common.UI
         public static void LoadImageResources()
         {
             imageResourceDictionary.Clear();
+            if (!Directory.Exists(ImageResourceDirectory)) return;
+            foreach (string path in Directory.GetFiles(ImageResourceDirectory))
+            {
+                if (Regex.IsMatch(path, @"\.(png|bmp|jpe?g|gif)$", RegexOptions.IgnoreCase)) AddImageResource(Path.GetFileName(path));
+            }
         }
 
         /// <summary>
@@ -204,6 +209,7 @@ namespace Lanrovia.Common.UI
         /// <returns></returns>
         public static void LoadCurrentTextResource()
         {
+            uiTextDictionary.Clear();
             if (System.IO.File.Exists(CurrentLangTextFilePath))
             {
                 using (var sr = new System.IO.StreamReader(CurrentLangTextFilePath))
@@ -282,8 +288,6 @@ namespace Lanrovia.Common.UI
         public static void LoadUITextResources(TextReader tr)
         {
             if (tr == null) return;
-
-            uiTextDictionary.Clear();
 
             while (tr.Peek() > -1)
             {
