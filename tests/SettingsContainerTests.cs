@@ -9,7 +9,7 @@ using CTUtilCLR;
 using Lanrovia.Common.CommonFormats;
 using Lanrovia.Common.DanceMotion;
 using Xunit;
-using Motion = Lanrovia.Common.DanceMotion.DanceMotion;
+using DanceLeaf = Lanrovia.Common.DanceMotion.DanceMotion;
 
 namespace Lanrovia.Common.Tests.Settings
 {
@@ -80,7 +80,7 @@ namespace Lanrovia.Common.Tests.Settings
             using (var dir = new SettingsTempDir())
             {
                 File.WriteAllBytes(dir.File("a.mvh"), new byte[] { 1, 2, 3 });
-                var jump = new Motion("jump", 4);
+                var jump = new DanceLeaf("jump", 4);
                 jump.SetRepresentName(MchaLanguageID.Japanese, "ジャンプ");
                 jump.SetRepresentName(MchaLanguageID.English, "Jump");
                 // Analysis data: version 2, one sample of six vectors, then five directions.
@@ -91,7 +91,7 @@ namespace Lanrovia.Common.Tests.Settings
                 pack.PackNames.AddRange(new[] { new ModelStringData(MchaLanguageID.Japanese, "パック"), new ModelStringData(MchaLanguageID.English, "Pack") });
                 pack.PackDescriptions.Add(new ModelStringData(MchaLanguageID.English, "desc"));
                 pack.Copyrights.Add("(c) me");
-                pack.Motions.AddRange(new IDanceMotionLeaf[] { jump, new Motion("spin", 2) });
+                pack.Motions.AddRange(new IDanceMotionLeaf[] { jump, new DanceLeaf("spin", 2) });
                 pack.writeMotionFileNames.Add(dir.File("a.mvh"));
                 pack.writeMemoryStream.Add(new MemoryStream(new byte[] { 4, 5 }));
 

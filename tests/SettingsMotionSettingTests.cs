@@ -4,14 +4,14 @@ using Lanrovia.Common.CommonFormats;
 using Lanrovia.Common.DanceMotion;
 using Lanrovia.Common.DataManager;
 using Xunit;
-using Motion = Lanrovia.Common.DanceMotion.DanceMotion;
+using DanceLeaf = Lanrovia.Common.DanceMotion.DanceMotion;
 
 namespace Lanrovia.Common.Tests.Settings
 {
     public class SettingsMotionSettingTests
     {
         // A pack with unique names registered in the shared data manager for one test.
-        static MotionPack Pack(string name, params Motion[] motions)
+        static MotionPack Pack(string name, params DanceLeaf[] motions)
         {
             var pack = new MotionPack { FileName = Guid.NewGuid() + ".mpk" };
             pack.PackNames.Add(new ModelStringData(MchaLanguageID.English, name));
@@ -24,7 +24,7 @@ namespace Lanrovia.Common.Tests.Settings
         public void SettingWrittenAsTextReadsBackThroughTheDataManager()
         {
             string id = Guid.NewGuid().ToString("N");
-            Motion a = new Motion(id + "a", 4), b = new Motion(id + "b", 4), c = new Motion(id + "c", 4);
+            DanceLeaf a = new DanceLeaf(id + "a", 4), b = new DanceLeaf(id + "b", 4), c = new DanceLeaf(id + "c", 4);
             MotionPack p1 = Pack(id + "p1", a, b), p2 = Pack(id + "p2", c);
             try
             {
@@ -56,7 +56,7 @@ namespace Lanrovia.Common.Tests.Settings
         public void CloneSettingCopiesEverythingAndClearEmpties()
         {
             var pack = new MotionPack();
-            var motion = new Motion("m", 4);
+            var motion = new DanceLeaf("m", 4);
             var setting = new MotionSetting { SettingName = "s", IsHInv = true };
             setting.UseMotionPacks.Add(pack);
             setting.UseMotions.Add(motion);
