@@ -88,7 +88,9 @@ namespace Lanrovia.Common.CameraWork
         public override AbstractCameraWork Clone(CtCameraController camCtrl)
         {
             return new AutoTraceCameraWork(camCtrl) { TargetBoneName = this.TargetBoneName, 
-                IsLockCameraHeight = this.IsLockCameraHeight, cameraPossitionDif = this.cameraPossitionDif, lastCameraTarget = this.lastCameraTarget };
+                IsLockCameraHeight = this.IsLockCameraHeight, cameraPossitionDif = this.cameraPossitionDif, lastCameraTarget = this.lastCameraTarget,
+                TraceDelay = this.TraceDelay, CameraEyeSightMode = this.CameraEyeSightMode, CameraEyeSightDelay = this.CameraEyeSightDelay,
+                IsResetPosition = this.IsResetPosition, LerpWithMusicTime = this.LerpWithMusicTime };
         }
 
         public override String CameraWorkTypeName

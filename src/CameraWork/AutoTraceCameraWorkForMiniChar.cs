@@ -74,7 +74,11 @@ namespace Lanrovia.Common.CameraWork
                 TargetBoneName = this.TargetBoneName,
                 IsLockCameraHeight = this.IsLockCameraHeight,
                 cameraPossitionDif = this.cameraPossitionDif,
-                lastCameraTarget = this.lastCameraTarget
+                lastCameraTarget = this.lastCameraTarget,
+                CameraEyeSightMode = this.CameraEyeSightMode,
+                CameraEyeSightDelay = this.CameraEyeSightDelay,
+                IsResetPosition = this.IsResetPosition,
+                LerpWithMusicTime = this.LerpWithMusicTime
             };
         }
 

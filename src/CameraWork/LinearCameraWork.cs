@@ -99,7 +99,11 @@ namespace Lanrovia.Common.CameraWork
                 useStartPos = this.useStartPos, 
                 useEndPos = this.useEndPos, 
                 startPos = this.startPos,
-                endPos = this.endPos
+                endPos = this.endPos,
+                CameraEyeSightMode = this.CameraEyeSightMode,
+                CameraEyeSightDelay = this.CameraEyeSightDelay,
+                IsResetPosition = this.IsResetPosition,
+                LerpWithMusicTime = this.LerpWithMusicTime
             };
             
             return cw;
