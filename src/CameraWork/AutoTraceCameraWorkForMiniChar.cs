@@ -27,6 +27,24 @@ namespace Lanrovia.Common.CameraWork
 
             CameraWorkDisctivate(null);
         }
+
+        public AutoTraceCameraWorkForMiniChar(CtCameraController camCtrl, String targetBoneName, Boolean isLockHeight, CtVector3D posDiff, CtVector3D lastTarget)
+            : base(camCtrl)
+        {
+            TargetBoneName = targetBoneName;
+            IsLockCameraHeight = isLockHeight;
+            lastCameraTarget = lastTarget;
+            cameraPossitionDif = posDiff;
+        }
+
+        public CtVector3D CameraPositionDif
+        {
+            get { return cameraPossitionDif; }
+        }
+        public CtVector3D LastCameraTarget
+        {
+            get { return lastCameraTarget; }
+        }
         
         public override void CameraMotionUpdate(IDanceModel targetModel ,CameraMotionArgs arg)
         {

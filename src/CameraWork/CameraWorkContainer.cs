@@ -64,6 +64,14 @@ namespace Lanrovia.Common.CameraWork
                     ModelWriter.WriteVector3(bw, atcw.CameraPositionDif);
                     ModelWriter.WriteVector3(bw, atcw.LastCameraTarget);
                     break;
+                case AutoTraceCameraWorkForMiniChar.TypeName:
+                    bw.Write(CameraWork.BeatCount);
+                    AutoTraceCameraWorkForMiniChar mcw = CameraWork as AutoTraceCameraWorkForMiniChar;
+                    ModelWriter.WriteString(bw, mcw.TargetBoneName);
+                    bw.Write(mcw.IsLockCameraHeight);
+                    ModelWriter.WriteVector3(bw, mcw.CameraPositionDif);
+                    ModelWriter.WriteVector3(bw, mcw.LastCameraTarget);
+                    break;
                 case LinearCameraWork.TypeName:
                     bw.Write(CameraWork.BeatCount);
                     LinearCameraWork lcw = CameraWork as LinearCameraWork;
@@ -112,6 +120,15 @@ namespace Lanrovia.Common.CameraWork
                         CtVector3D atLastTarget = ModelReader.ReadVector3(bri);
 
                         cwc.CameraWork = new AutoTraceCameraWork(camCtrl, atName, atLockFlag, atCamDiff, atLastTarget);
+                        break;
+                    case "AutoTraceCameraWorkForMiniChar":
+                        bri.ReadInt32();
+                        String mcName = ModelReader.ReadString(bri);
+                        Boolean mcLockFlag = bri.ReadBoolean();
+                        CtVector3D mcCamDiff = ModelReader.ReadVector3(bri);
+                        CtVector3D mcLastTarget = ModelReader.ReadVector3(bri);
+
+                        cwc.CameraWork = new AutoTraceCameraWorkForMiniChar(camCtrl, mcName, mcLockFlag, mcCamDiff, mcLastTarget);
                         break;
                     case "LinearCameraWork":
                         int lcwBeatCount = bri.ReadInt32();
