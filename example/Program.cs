@@ -52,7 +52,7 @@ namespace Lanrovia.Example
 
             // Import into a new playlist and save it.
             var manager = LanroviaDataManager.GetManager();
-            var playList = manager.CreateNewPlayList("Example");
+            var playList = manager.CreateNewPlayList();
             playList.FileName = Path.Combine(work, "example.playlist");
             manager.AddPlayList(playList);
             manager.AddOmmFile(ommFile, playList, false, camCtrl);
