@@ -209,11 +209,14 @@ namespace Lanrovia.Common
         }
 
         /// <summary>
-        /// path with its srcRoot prefix replaced by destRoot; other paths come back unchanged.
+        /// path with its srcRoot prefix replaced by destRoot when it lies inside that folder (it is
+        /// srcRoot, or srcRoot is followed by a directory separator); other paths come back unchanged.
         /// </summary>
         public static string RenameFile(string srcRoot, string path, string destRoot)
         {
-            if (path.StartsWith(srcRoot, StringComparison.Ordinal))
+            char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            if (path.StartsWith(srcRoot, StringComparison.Ordinal) && (path.Length == srcRoot.Length
+                || separators.Contains(path[srcRoot.Length]) || separators.Contains(srcRoot.LastOrDefault())))
             {
                 return destRoot + path.Substring(srcRoot.Length);
             }

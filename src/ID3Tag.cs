@@ -157,9 +157,9 @@ namespace Lanrovia.Common
                 while (reader.BaseStream.Position < end)
                 {
                     var tag = Encoding.ASCII.GetString(reader.ReadBytes(4));
-                    // Four-byte size in 7-bit groups, followed by the two frame flag bytes, which
-                    // are read and ignored.
-                    var size = ReadSize(reader);
+                    // Four-byte size, a plain big-endian number in v2.3 and 7-bit groups in v2.4,
+                    // followed by the two frame flag bytes, which are read and ignored.
+                    var size = version == 3 ? reader.ReadBytes(4).Aggregate(0, (n, x) => (n << 8) | x) : ReadSize(reader);
                     reader.ReadByte();
                     reader.ReadByte();
 

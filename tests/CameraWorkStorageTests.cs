@@ -131,6 +131,15 @@ namespace Lanrovia.Common.Tests.CameraWork
         }
 
         [Fact]
+        public void ContainerReadsBackAStartBeatWhoseBytesAreNotText()
+        {
+            var c = new CameraWorkContainer(0, "cw", Make(LinearCameraWork.TypeName, new CtCameraController())) { StartBeatTime = 27.3 };
+            byte[] saved = Save(c);
+
+            Assert.Equal(27.3, CameraWorkContainer.ReadFromBinary(new BinaryReader(new MemoryStream(saved)), new CtCameraController()).StartBeatTime);
+        }
+
+        [Fact]
         public void ParameterTextFormReadsBackUpToEndTag()
         {
             var p = Cw.Key(1.5f, -2, 3, 37.5, CameraParameterInterpolateType.Smooth);

@@ -59,11 +59,11 @@ namespace Lanrovia.Common.Tests.Data
         {
             var dir = DataTestSupport.NewTempDir();
             var file = Path.Combine(dir, "list.txt");
-            File.WriteAllLines(file, new[] { "Lanrovia PlayList File Ver 1.0", "Name\t/old/root", "Path\t/old/root/a.lpo", "Path\t/other/b.lpo" });
+            File.WriteAllLines(file, new[] { "Lanrovia PlayList File Ver 1.0", "Name\t/old/root", "Path\t/old/root/a.lpo", "Path\t/other/b.lpo", "Path\t/old/rootless/c.lpo" });
 
             LanroviaPlayList.FileReplace(file, "/old/root", "/new/place");
 
-            Assert.Equal(new[] { "Lanrovia PlayList File Ver 1.0", "Name\t/old/root", "Path\t/new/place/a.lpo", "Path\t/other/b.lpo" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "Lanrovia PlayList File Ver 1.0", "Name\t/old/root", "Path\t/new/place/a.lpo", "Path\t/other/b.lpo", "Path\t/old/rootless/c.lpo" }, File.ReadAllLines(file));
             Directory.Delete(dir, true);
         }
     }

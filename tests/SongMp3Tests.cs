@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Lanrovia.Common.Song;
 using Xunit;
 
@@ -50,16 +51,25 @@ namespace Lanrovia.Common.Tests.Data
             var dir = DataTestSupport.NewTempDir();
             File.WriteAllBytes(Path.Combine(dir, "none.mp3"), new byte[300]);
             File.WriteAllBytes(Path.Combine(dir, "short.mp3"), new byte[10]);
+            var frames = Frame("COMM", new byte[300]).Concat(Frame("TIT2", Text("Long Comment Song"))).Concat(Frame("TPE1", Text("Long Artist"))).ToArray();
+            File.WriteAllBytes(Path.Combine(dir, "long.mp3"), Encoding.ASCII.GetBytes("ID3\x03\0\0\0\0").Concat(new[] { (byte)(frames.Length >> 7), (byte)(frames.Length & 127) }).Concat(frames).Concat(new byte[200]).ToArray());
 
             var v1 = ID3Tag.FromMP3File(DataTestSupport.DataFile("v1.mp3"));
             var v2 = ID3Tag.FromMP3File(DataTestSupport.DataFile("song.mp3"));
 
             Assert.Equal(("ID3v1", "V1 Title", "V1 Artist", "V1 Album"), (v1.Format, v1.Title, v1.Artist, v1.Album));
             Assert.Equal(("ID3v2.3", "Test Song", "Lanrovia Tester", "Test Album"), (v2.Format, v2.Title, v2.Artist, v2.Album));
+            var longTag = ID3Tag.FromMP3File(Path.Combine(dir, "long.mp3"));
+            Assert.Equal(("Long Comment Song", "Long Artist"), (longTag.Title, longTag.Artist));
             Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "none.mp3")));
             Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "short.mp3")));
             Directory.Delete(dir, true);
         }
+
+        // An ID3v2.3 frame: its id, its size as a plain big-endian number, two flag bytes and the data.
+        private static byte[] Frame(string id, byte[] data) => Encoding.ASCII.GetBytes(id).Concat(BitConverter.GetBytes(data.Length).Reverse()).Concat(new byte[2]).Concat(data).ToArray();
+
+        private static byte[] Text(string text) => new byte[1].Concat(Encoding.ASCII.GetBytes(text)).ToArray();
 
         [Fact]
         public void PlayableMp3FileHasItsTagsCutOff()

@@ -143,6 +143,7 @@ namespace Lanrovia.Common.Tests.UI
             R.LoadImageResources();
             Assert.Equal(new Size(3, 2), R.GetImageResource("uitest.png").Size);
             R.AddImageResource("uitest.png", new Bitmap(5, 5));
+            R.AddImageResource("uitest.png");
             R.AddImageResource("missing.png");
             Assert.Null(R.GetImageResource("missing.png"));
             Assert.Equal(new Size(3, 2), R.GetImageResource("uitest.png").Size);

@@ -153,20 +153,20 @@ namespace Lanrovia.Common.CameraWork
                     default:
                         break;
                 }
-                if (bri.PeekChar() > -1)
+                if (bri.BaseStream.Position < bri.BaseStream.Length)
                 {
                     cwc.CameraWork.CameraEyeSightMode = (CameraWorkEyeSightMode)bri.ReadByte();
                     cwc.CameraWork.CameraEyeSightDelay = bri.ReadInt32();
                 }
-                if (bri.PeekChar() > -1)
+                if (bri.BaseStream.Position < bri.BaseStream.Length)
                 {
                     cwc.StartBeatTime = bri.ReadDouble();
                 }
-                if (bri.PeekChar() > -1)
+                if (bri.BaseStream.Position < bri.BaseStream.Length)
                 {
                     cwc.CameraWork.IsResetPosition = bri.ReadBoolean();
                 }
-                if (bri.PeekChar() > -1)
+                if (bri.BaseStream.Position < bri.BaseStream.Length)
                 {
                     cwc.CameraWork.LerpWithMusicTime = bri.ReadBoolean();
                 }

@@ -50,7 +50,7 @@ namespace Lanrovia.Common.UI
         public static void AddImageResource(string imageName)
         {
             string path = Path.Combine(ImageResourceDirectory, imageName);
-            if (File.Exists(path))
+            if (File.Exists(path) && !imageResourceDictionary.ContainsKey(imageName))
             {
                 imageResourceDictionary.Add(imageName, new Bitmap(path));
             }
