@@ -29,6 +29,8 @@ namespace Lanrovia.Common.Tests.Analyze
             Assert.Equal(1, Math.Abs(pairs[1].Vector[2]), 9);
             var report = Assert.Single(reports);
             Assert.Equal((0, 1.0), (report.step, report.MaxElement));
+            var flat = PCA.GetEidenValueAndVector(new List<MsVector> { new MsVector(-1, 5, -1), new MsVector(1, 5, 1), new MsVector(2, 5, 0) });
+            Assert.Equal(new[] { 0.0, 0.0 }, new[] { flat[2].Value, flat[0].Vector[1] });
         }
 
         [Fact]

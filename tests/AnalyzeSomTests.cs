@@ -17,6 +17,7 @@ namespace Lanrovia.Common.Tests.Analyze
         [Theory]
         [InlineData(CtvSom.NeuronLayoutStyle.SquareHex, 6, CtvSom.InitialNeuronType.Random, 36)]
         [InlineData(CtvSom.NeuronLayoutStyle.HexHex, 4, CtvSom.InitialNeuronType.Gradient, 37)]
+        [InlineData(CtvSom.NeuronLayoutStyle.SquareHex, 5, CtvSom.InitialNeuronType.Random, 25)]
         public void TwoSeparatedGroupsEndOnFarApartNeurons(CtvSom.NeuronLayoutStyle layout, int gridSize,
             CtvSom.InitialNeuronType init, int neuronCount)
         {

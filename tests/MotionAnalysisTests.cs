@@ -85,6 +85,13 @@ namespace Lanrovia.Common.Tests.Motion
             Assert.Equal(7, mirrored.LeftHandTrajectory[10].Z, 2);
             Assert.Equal(Math.PI / 2, DanceMotionInformation.GetAngleDiff(turn, walk, model), 3);
             Assert.False(DanceMotionInformation.IsSameDirection(turn, walk, 1, 2, model));
+            var late = Track(Leaf(2, Pose(0, 0), Pose(0, 90)));
+            late.IsHorizontialInversed = true;
+            late.CreateDanceMotionInformation(model, factory);
+            Assert.True(late.IsHorizontialInversed);
+            Assert.Equal(1, late.GetDanceMotionInformation(model).LastDirection.X, 3);
+            late.RemoveDanceMotionInformation(model);
+            Assert.Null(late.GetDanceMotionInformation(model));
 
             var back = Track(new DanceMotionReverse(walk));
             back.CreateDanceMotionInformation(model, factory);
@@ -105,6 +112,12 @@ namespace Lanrovia.Common.Tests.Motion
             using (var bw = new BinaryWriter(File.Create(CacheFile(turn.MotionHash))))
                 bw.Write(1f);
             Assert.Equal(-1, new DanceMotionInformation(model, turn).LastDirection.X, 3);
+            Assert.Equal(11, new DanceMotionInformation(model, turn).HeadTrajectory.Count);
+            using (var bw = new BinaryWriter(File.Create(CacheFile(turn.MotionHash))))
+            {
+                first.WriteToBinary(bw);
+                bw.BaseStream.SetLength(100); // cut short inside the second sample
+            }
             Assert.Equal(11, new DanceMotionInformation(model, turn).HeadTrajectory.Count);
         }
     }

@@ -30,6 +30,9 @@ namespace Lanrovia.Common.Tests.Motion
             Assert.Equal(-60, TurnY(seq.LastPose), 3);
             Assert.Equal(-60, TurnY(new DanceMotionLerp(seq, a).GetPose(0)), 3);
             Assert.True(seq.RequireBeatTime);
+            var twice = new DanceMotionAutoLerpSequence(new IDanceMotion[] { b, b }, new[] { false, true });
+            Assert.Equal(20, TurnY(twice.FirstPose), 3);
+            Assert.Equal(-60, TurnY(twice.LastPose), 3);
         }
 
         [Fact]

@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 
 namespace Lanrovia.Common.Analyze
@@ -360,14 +361,15 @@ namespace Lanrovia.Common.Analyze
                     ThreadPool.QueueUserWorkItem(computeNearestNeuron,
                         new ComputeNearestNeuronData(i, input));
                 }
-                // Spins until every task has stored its neuron; computeNearestNeuron stores the
-                // neuron last, after its distance.
+                // Spins until every task of a non-empty segment has stored its neuron;
+                // computeNearestNeuron stores the neuron last, after its distance. An empty segment
+                // stores no neuron and keeps double.MaxValue, so it never wins.
                 while (true)
                 {
                     bool isEnd = false;
                     for (int i = 0; i < splitCount; i++)
                     {
-                        isEnd |= minNeuron[i] == null;
+                        isEnd |= minNeuron[i] == null && neuronSegment[i].Count > 0;
                     }
                     if (!isEnd) { break; }
                 }
@@ -405,7 +407,7 @@ namespace Lanrovia.Common.Analyze
         {
             var obj2 = (ComputeNearestNeuronData)obj;
 
-            var minInputNeuron = neuronSegment[obj2.Index][0];
+            var minInputNeuron = neuronSegment[obj2.Index].FirstOrDefault();
             double minDistSq = double.MaxValue;
             {
                 foreach (var va in neuronSegment[obj2.Index])

@@ -31,7 +31,16 @@ namespace Lanrovia.Common.Analyze
                 {
                     columns[i][n] = dataList[n][i];
                 }
-                columns[i].Normalize();
+                // An element that never varies has no correlation with the others: its column
+                // stays zero.
+                if (dataList.Exists(d => d[i] != dataList[0][i]))
+                {
+                    columns[i].Normalize();
+                }
+                else
+                {
+                    columns[i] = new MsVector(dataList.Count);
+                }
             }
             MsSquareMatrix result = new MsSquareMatrix(nDim);
             for (int i = 0; i < nDim; i++)

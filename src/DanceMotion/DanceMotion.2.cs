@@ -164,14 +164,19 @@ namespace Lanrovia.Common.DanceMotion
         {
             if (dmi == null)
             {
+                // 反転していない状態で解析し、反転状態は元に戻す
+                bool inversed = isHInv;
+                IsHorizontialInversed = false;
                 dmi = factory.CreateDanceMotionInformation(model, this);
                 invDmi = dmi.CreateHorizontalInversion();
+                IsHorizontialInversed = inversed;
             }
         }
 
         public virtual void RemoveDanceMotionInformation(Lanrovia.Common.Model.IDanceModel model)
         {
             dmi = null;
+            invDmi = null;
         }
         public virtual DanceMotionInformation GetDanceMotionInformation(Lanrovia.Common.Model.IDanceModel model)
         {

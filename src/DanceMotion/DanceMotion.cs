@@ -274,7 +274,10 @@ namespace Lanrovia.Common.DanceMotion
             }
 
             if (isNeedCreate) {
-                //ファイルからのロードに失敗したので作成
+                //ファイルからのロードに失敗したので、読みかけの軌跡を捨てて作成
+                foreach (var trajectory in new[] { LeftFootTrajectory, RightFootTrajectory, PositionTrajectory, LeftHandTrajectory, RightHandTrajectory, HeadTrajectory }) {
+                    trajectory.Clear();
+                }
                 {//幹ディレクトリ
                     if (!Directory.Exists(ftDataDir)) {
                         Directory.CreateDirectory(ftDataDir);

@@ -84,7 +84,7 @@ namespace Lanrovia.Maker
         {
             get
             {
-                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[0] : base.FirstPose;
+                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[0] : MirroredSlot(0).FirstPose;
             }
         }
 
@@ -92,8 +92,21 @@ namespace Lanrovia.Maker
         {
             get
             {
-                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[dancePoses.Length - 1] : base.LastPose;
+                return mode == DanceMotionSequenceMode.PoseArray ? dancePoses[dancePoses.Length - 1] : MirroredSlot(Motions.Length - 1).LastPose;
             }
+        }
+
+        /// <summary>
+        /// i番目のコマのモーションを、そのコマの反転指定にして返す
+        /// </summary>
+        private IDanceMotion MirroredSlot(int i)
+        {
+            var leaf = this.Motions[i] as IDanceMotionLeaf;
+            if (leaf != null)
+            {
+                leaf.IsHorizontialInversed = horizontalArray[i];
+            }
+            return this.Motions[i];
         }
 
         /// <summary>
