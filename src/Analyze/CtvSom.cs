@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Threading;
 
 namespace Lanrovia.Common.Analyze
@@ -358,12 +357,15 @@ namespace Lanrovia.Common.Analyze
 
                 for (int i = 0; i < splitCount; i++)
                 {
-                    ThreadPool.QueueUserWorkItem(computeNearestNeuron,
-                        new ComputeNearestNeuronData(i, input));
+                    if (neuronSegment[i].Count > 0)
+                    {
+                        ThreadPool.QueueUserWorkItem(computeNearestNeuron,
+                            new ComputeNearestNeuronData(i, input));
+                    }
                 }
-                // Spins until every task of a non-empty segment has stored its neuron;
-                // computeNearestNeuron stores the neuron last, after its distance. An empty segment
-                // stores no neuron and keeps double.MaxValue, so it never wins.
+                // Spins until every task has stored its neuron; computeNearestNeuron stores the
+                // neuron last, after its distance. An empty segment gets no task and keeps
+                // double.MaxValue, so it never wins.
                 while (true)
                 {
                     bool isEnd = false;
@@ -407,7 +409,7 @@ namespace Lanrovia.Common.Analyze
         {
             var obj2 = (ComputeNearestNeuronData)obj;
 
-            var minInputNeuron = neuronSegment[obj2.Index].FirstOrDefault();
+            var minInputNeuron = neuronSegment[obj2.Index][0];
             double minDistSq = double.MaxValue;
             {
                 foreach (var va in neuronSegment[obj2.Index])
