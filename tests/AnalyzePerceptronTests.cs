@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Lanrovia.Common.Analyze;
@@ -36,6 +37,28 @@ namespace Lanrovia.Common.Tests.Analyze
                 Assert.Equal(output, read.GetOutput().Single(), 9);
             }
             Assert.Equal(double.MaxValue, p.LearnOutputNeuron(new double[2]));
+        }
+
+        [Fact]
+        public void ReadsBackItsTextWhereTheCultureWritesACommaForThePoint()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var p = new Perceptron(2, 3, 1);
+                var text = new StringWriter();
+                p.WriteNeuronDatas(text);
+                var read = new Perceptron(new StringReader(text.ToString()));
+
+                p.SetInputData(new[] { 0.3, 0.7 });
+                read.SetInputData(new[] { 0.3, 0.7 });
+                Assert.Equal(p.GetOutput().Single(), read.GetOutput().Single(), 9);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -82,6 +82,9 @@ namespace Lanrovia.Common.Tests.Analyze
             Assert.Contains(nearest, inputs.Take(2).Select(d => d.ArrangedNeuron));
             Assert.All(som.Neurons, n => Assert.True(n.PositionedData.Count <= 1));
             Assert.All(inputs, d => Assert.Same(d, Assert.Single(d.ArrangedNeuron.PositionedData)));
+
+            som.NodeArrange(inputs.Take(1).ToList(), false);
+            Assert.Equal(1, som.Neurons.Sum(n => n.PositionedData.Count));
         }
     }
 }

@@ -65,10 +65,11 @@ namespace Lanrovia.Common.Tests.Motion
             var a = Leaf(2, Pose(0, 0));
             var b = Leaf(1, Pose(0, 0));
             var c = Leaf(2, Pose(0, 0));
-            var baseSeq = new DanceMotionAutoLerpSequence(new IDanceMotion[] { a, b, a });
+            var baseSeq = new DanceMotionAutoLerpSequence(new IDanceMotion[] { a, b, a }, new[] { false, true, false });
 
             var seq = DanceMotionAutoLerpSequence.CreateMotionSequenceWithEmmbededMotions(baseSeq, new[] { c }.ToList(), 1, changeTimes, pos);
             Assert.Equal(expected, string.Concat(seq.GetMotionList().Select(m => m == a ? "A" : m == b ? "B" : "C")));
+            Assert.Equal("False:True:False", string.Join(":", seq.Name.Split(':').Where((s, i) => i > 1 && i % 3 == 1)));
             Assert.Null(DanceMotionAutoLerpSequence.CreateMotionSequenceWithEmmbededMotions(a, new[] { c }.ToList(), 1, changeTimes, pos));
         }
 

@@ -150,7 +150,7 @@ namespace Lanrovia.Common.Analyze
                 maxDist = gridSize * 2;
 
                 //	gradientInitialization for dimension 2 
-                gridCenter = new PointF(gridSize, gridSize);
+                gridCenter = new PointF(gridSize - 1, (gridSize - 1) * 1.732f / 2);
             }
 
             // Vectors always start random here; call InitializeNeuron with Gradient afterwards to
@@ -225,6 +225,11 @@ namespace Lanrovia.Common.Analyze
         {
             List<CtvSomNeuron> useNeuron = new List<CtvSomNeuron>();
             useNeuron.AddRange(neurons);
+            // Every neuron starts the pass empty, so no item from an earlier call is left.
+            foreach (var neuron in neurons)
+            {
+                neuron.PositionedData.Clear();
+            }
 
             foreach (var input in inputs)
             {
@@ -244,8 +249,6 @@ namespace Lanrovia.Common.Analyze
                     }
                 }
                 input.ArrangedNeuron = minNeuron;
-                // Only neurons that win some input have their list cleared in this pass.
-                minNeuron.PositionedData.Clear();
             }
             if (noneOverlap)
             {

@@ -120,10 +120,12 @@ namespace Lanrovia.Common.Analyze
         {
             double dAve = Average;
             double dVaris = Math.Sqrt(Variance);
+            // Equal elements have no deviation to divide by: the vector stays as it is.
+            if (dVaris == 0) return false;
             for( int i = 0; i < Count; ++i )
             {
                 // Subtracts the mean and divides by the standard deviation, so (1,3) becomes
-                // (-1,1); the method always reports true.
+                // (-1,1).
                 this[i] = (this[i] - dAve) / dVaris;
             }
             return true;
@@ -152,7 +154,7 @@ namespace Lanrovia.Common.Analyze
                 sb.Append(',');
             }
             // Drops the comma left after the last element.
-            sb = sb.Remove(sb.Length - 1, 1);
+            if (Count > 0) sb = sb.Remove(sb.Length - 1, 1);
             sb.Append(")");
             return sb.ToString();
         }

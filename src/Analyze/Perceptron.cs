@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 
@@ -201,19 +202,19 @@ namespace Lanrovia.Common.Analyze
             foreach (var neuron in InnerLayer)
             {
                 del = tr.ReadLine().Split(',');
-                neuron.V = double.Parse(del[0]);
+                neuron.V = double.Parse(del[0], CultureInfo.InvariantCulture);
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    neuron[i].Weight = double.Parse(del[i + 1]);
+                    neuron[i].Weight = double.Parse(del[i + 1], CultureInfo.InvariantCulture);
                 }
             }
             foreach (var neuron in OutputLayer)
             {
                 del = tr.ReadLine().Split(',');
-                neuron.V = double.Parse(del[0]);
+                neuron.V = double.Parse(del[0], CultureInfo.InvariantCulture);
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    neuron[i].Weight = double.Parse(del[i + 1]);
+                    neuron[i].Weight = double.Parse(del[i + 1], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -225,22 +226,22 @@ namespace Lanrovia.Common.Analyze
                 OutputLayer.Count);
             foreach (var neuron in InnerLayer)
             {
-                // Numbers are written here and parsed by the reading constructor using the current
-                // culture.
-                tw.Write(neuron.V);
+                // Numbers are written here and parsed by the reading constructor in the invariant
+                // culture, so a comma never stands for the decimal point.
+                tw.Write(neuron.V.ToString(CultureInfo.InvariantCulture));
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    tw.Write("," + neuron[i].Weight);
+                    tw.Write("," + neuron[i].Weight.ToString(CultureInfo.InvariantCulture));
 
                 }
                 tw.WriteLine("");
             }
             foreach (var neuron in OutputLayer)
             {
-                tw.Write(neuron.V);
+                tw.Write(neuron.V.ToString(CultureInfo.InvariantCulture));
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    tw.Write("," + neuron[i].Weight);
+                    tw.Write("," + neuron[i].Weight.ToString(CultureInfo.InvariantCulture));
 
                 }
                 tw.WriteLine("");

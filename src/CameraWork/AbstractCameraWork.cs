@@ -105,11 +105,13 @@ namespace Lanrovia.Common.CameraWork
             {
                 float def = (float)e.Location.Y - (float)lastMousePos.Y;
                 cameraCtrl.Zoom(-def / 11.0f);
+                isUpdated = true;
             }
             else if (e.Button == System.Windows.Forms.MouseButtons.Left && System.Windows.Forms.Control.ModifierKeys == System.Windows.Forms.Keys.Alt)
             {
                 float def = (float)e.Location.Y - (float)lastMousePos.Y;
                 cameraCtrl.Zoom(-def / 11.0f);
+                isUpdated = true;
             }
             else
             {

@@ -140,7 +140,7 @@ namespace Lanrovia.Common.CameraWork
             CtCameraController clone = cameraCtrl.Clone();
             clone.CameraTarget = GetTargetPosition(targetModel, FirstParameter);
 
-            float t = (float)(arg.BeatTime / beatCount);
+            float t = LerpWithMusicTime ? (float)arg.LerpPostionWithMusicTime : (float)(arg.BeatTime / beatCount);
             CameraWorkParameter p = GetParameter(targetModel, t);
 
             if (p == null) return clone;

@@ -285,7 +285,8 @@ namespace Lanrovia.Common.DanceMotion
                 }
 
                 bool isFirstDirection = false;
-                for (double i = 0; i <= motion.BeatCount; i += 0.2) {
+                for (int step = 0; step <= motion.BeatCount * 5; step++) {
+                    double i = step * 0.2;
                     DancePose p = motion.GetPose(i);
                     dancer.SetPose(p);
                     dancer.UpdateMatrices();

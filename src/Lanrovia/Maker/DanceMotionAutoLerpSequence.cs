@@ -393,7 +393,7 @@ namespace Lanrovia.Maker
 
                 }
             }
-            return new DanceMotionAutoLerpSequence(motions.ToArray());
+            return new DanceMotionAutoLerpSequence(motions.ToArray(), (bool[])baseArray.horizontalArray?.Clone());
         }
 
 
