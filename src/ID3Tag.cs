@@ -64,9 +64,10 @@ namespace Lanrovia.Common
 
             private static string GetString(byte[] buffer, int index)
             {
-                // The length runs to the first zero byte at or after index, capped at 30. For
+                // The length runs to the first zero byte within the 30-byte field, or fills it. For
                 // example, a zero at offset 10 gives 7 title bytes starting at offset 3.
-                var count = Math.Min(30, Array.IndexOf(buffer, (byte)0, index) - index);
+                var zero = Array.IndexOf(buffer, (byte)0, index, 30);
+                var count = zero < 0 ? 30 : zero - index;
                 return ShiftJIS.GetString(buffer, index, count);
             }
         }
@@ -128,8 +129,8 @@ namespace Lanrovia.Common
                 {
                     var tag = Encoding.ASCII.GetString(reader.ReadBytes(3));
                     var buf = reader.ReadBytes(3);
-                    // Three 7-bit groups. For example, bytes 00 01 05 give 128 + 5 = 133.
-                    var size = (buf[0] << 14) | (buf[1] << 7) | buf[2];
+                    // A plain big-endian number. For example, bytes 00 01 05 give 256 + 5 = 261.
+                    var size = (buf[0] << 16) | (buf[1] << 8) | buf[2];
 
                     switch(tag)
                     {
@@ -192,11 +193,17 @@ namespace Lanrovia.Common
             private static string ReadText(BinaryReader reader, int size)
             {
                 // The first byte selects the encoding. A value of 0 means the remaining size − 1
-                // bytes are Latin-1. Any other value is read as UTF-16 with a two-byte mark that
-                // selects big-endian only for FE FF, leaving size − 3 bytes of text.
-                if(reader.ReadByte() == 0)
+                // bytes are Latin-1, 2 UTF-16BE with no mark and 3 UTF-8. A value of 1 is read as
+                // UTF-16 with a two-byte mark that selects big-endian only for FE FF, leaving
+                // size − 3 bytes of text.
+                var textEncoding = reader.ReadByte();
+                if(textEncoding == 0)
                 {
                     return Latin1.GetString(reader.ReadBytes(size - 1));
+                }
+                else if(textEncoding == 2 || textEncoding == 3)
+                {
+                    return (textEncoding == 2 ? Encoding.BigEndianUnicode : Encoding.UTF8).GetString(reader.ReadBytes(size - 1));
                 }
                 else
                 {

@@ -79,13 +79,17 @@ namespace Lanrovia.Common.Tests.Data
             root.AddContent(new ContentFileInfo("Alpha", "/c/alpha.omm", "/c/alpha.png", true));
             root.AddContent(new ContentFileInfo("Fixed", "/c/fixed.omm", "", false));
             root.AddContent(new ContentFileInfo("Same file", "/c/alpha.omm", "", true));
+            var sub = new LanroviaContentFolder("sub");
+            sub.AddContent(new ContentFileInfo("Beta", "/c/b.omm", "", true));
+            root.AddContent(sub);
 
             root.WriteToFile(file);
             var loaded = LanroviaContentFolder.LoadContentFile(file, "default");
 
-            Assert.Equal(2, root.Count);
+            Assert.Equal((3, 2), (root.Count, loaded.Count));
             Assert.Equal("root", loaded.FolderName);
-            var alpha = Assert.Single(loaded.Children);
+            var alpha = loaded.Get(0);
+            Assert.Equal(("sub", "Beta"), (loaded.Get(1).ContentName, ((LanroviaContentFolder)loaded.Get(1)).Get(0).ContentName));
             Assert.Equal(("Alpha", "/c/alpha.omm", "/c/alpha.png", true), (alpha.ContentName, alpha.ContentFileName, alpha.ThumbnailFileName, alpha.IsRemovableContent));
             var missing = LanroviaContentFolder.LoadContentFile(Path.Combine(dir, "missing.txt"), "default");
             Assert.Equal(("default", 0), (missing.FolderName, missing.Count));

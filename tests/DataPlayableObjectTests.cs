@@ -107,6 +107,8 @@ namespace Lanrovia.Common.Tests.Data
             Assert.Null(po.GetCameraWorkContainer(1.0));
             po.SetCameraWorks(new List<CameraWorkContainer> { Cam(2.0, "c"), Cam(0.25, "a"), Cam(1.0, "b") });
             Assert.Equal(new[] { "a", "a", "b", "b", "c", "c" }, new[] { 0.0, 0.5, 1.0, 1.9, 2.0, 9.0 }.Select(t => po.GetCameraWorkContainer(t).Name));
+            si.Duration = 2.0;
+            Assert.Equal(4, po.GetCameraWorkEndBeatTime(po.CameraWorks[2]));
 
             var omm = new CmOmmFile();
             omm.Beats.AddRange(new[] { 0f, 0.5f, 1.0f }.Select((t, i) => new BeatInfo(i, t)));

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CTUtilCLR;
@@ -57,6 +58,23 @@ namespace Lanrovia.Common.Tests.Settings
             Assert.True(stage.IsUseDropObject);
             stage.IsUseDropObject = false;
             Assert.Null(stage.DropObject);
+        }
+
+        [Fact]
+        public void StageSettingReadsItsPointWhereTheCultureWritesAComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var stage = new Stage(0);
+                stage.Load("BackGroundImage:0.5:sky.png");
+                Assert.Equal(0.5f, stage.StageBackGroundList.Single().TranslateScale);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

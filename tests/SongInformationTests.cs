@@ -40,7 +40,7 @@ namespace Lanrovia.Common.Tests.Data
             Assert.Equal(new[] { Color.Yellow, Color.LightGreen, Color.OrangeRed, Color.LightPink, Color.LightYellow, Color.LightBlue },
                 new[] { 0, 1, 3, 5, 6, 8 }.Select(i => b[i].Color));
             Assert.Equal(new[] { BattutaSegmentCategory.SegmentChange, BattutaSegmentCategory.SegmentChange, BattutaSegmentCategory.Normal }, new[] { b[3], b[4], b[5] }.Select(x => x.SegmentCategory).ToArray());
-            Assert.Equal(new[] { (0, false, true), (0, true, false) }, new[] { b[3], b[4] }.Select(x => Assert.Single(x.RepetitiveSegments)).Select(r => (r.SegmentIndex, r.isStart, r.isEnd)));
+            Assert.Equal(new[] { (0, true, false), (0, false, true) }, new[] { b[3], b[4] }.Select(x => Assert.Single(x.RepetitiveSegments)).Select(r => (r.SegmentIndex, r.isStart, r.isEnd)));
             Assert.Equal(new[] { 1, 2, 1, 1, 1, 1, 1, 1 }, si.LeafBattutaGroups.Select(g => g.Leaves.Count));
             Assert.Equal(new[] { BattutaCategory.Intro, BattutaCategory.Mero, BattutaCategory.Sabi, BattutaCategory.AfterSabi, BattutaCategory.Interlude, BattutaCategory.Mero, BattutaCategory.Conclusion },
                 si.TopLevelBattutaGroups.Select(g => g.Category).ToArray()); // Mono compares enum arrays only with arrays

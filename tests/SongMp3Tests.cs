@@ -63,6 +63,17 @@ namespace Lanrovia.Common.Tests.Data
             Assert.Equal(("Long Comment Song", "Long Artist"), (longTag.Title, longTag.Artist));
             Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "none.mp3")));
             Assert.Null(ID3Tag.FromMP3File(Path.Combine(dir, "short.mp3")));
+
+            // Version 1 fields filled to the end of the block, a version 2.2 picture frame of 300
+            // bytes, and a version 2.4 title in UTF-8.
+            File.WriteAllBytes(Path.Combine(dir, "full.mp3"), new byte[50].Concat(Encoding.ASCII.GetBytes("TAG" + new string('T', 30) + new string('A', 30) + new string('B', 30) + "2024" + new string('C', 30) + "\x0C")).ToArray());
+            Assert.Equal(new string('B', 30), ID3Tag.FromMP3File(Path.Combine(dir, "full.mp3")).Album);
+            var frames22 = new[] { ("PIC", new byte[300]), ("TT2", Text("Picture Song")) }.SelectMany(f => Encoding.ASCII.GetBytes(f.Item1).Concat(BitConverter.GetBytes(f.Item2.Length).Reverse().Skip(1)).Concat(f.Item2)).ToArray();
+            File.WriteAllBytes(Path.Combine(dir, "v22.mp3"), Encoding.ASCII.GetBytes("ID3\x02\0\0\0\0").Concat(new[] { (byte)(frames22.Length >> 7), (byte)(frames22.Length & 127) }).Concat(frames22).ToArray());
+            Assert.Equal("Picture Song", ID3Tag.FromMP3File(Path.Combine(dir, "v22.mp3")).Title);
+            var frames24 = Frame("TIT2", new byte[] { 3 }.Concat(Encoding.UTF8.GetBytes("Grüße")).ToArray());
+            File.WriteAllBytes(Path.Combine(dir, "v24.mp3"), Encoding.ASCII.GetBytes("ID3\x04\0\0\0\0\0").Concat(new[] { (byte)frames24.Length }).Concat(frames24).Concat(new byte[200]).ToArray());
+            Assert.Equal("Grüße", ID3Tag.FromMP3File(Path.Combine(dir, "v24.mp3")).Title);
             Directory.Delete(dir, true);
         }
 

@@ -397,7 +397,7 @@ namespace Lanrovia.Common.CommonFormats
         public void SaveTuneSetting(string fileName)
         {
             string dir = System.IO.Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }

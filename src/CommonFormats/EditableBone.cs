@@ -39,6 +39,7 @@ namespace Lanrovia.Common.CommonFormats
 
         public ChEditableBoneConstrainRoteteParams(ChEditableBone bone)
         {
+            LocalAxisMode = bone.LocalAxisMode;
             Array.Copy(bone.ConstrainRoteteLower, ConstrainRoteteLower, 3);
             Array.Copy(bone.ConstrainRoteteUpper, ConstrainRoteteUpper, 3);
             Array.Copy(bone.IsUseConstrain, IsUseConstrain, 3);
@@ -97,6 +98,7 @@ namespace Lanrovia.Common.CommonFormats
 
         public void CopyFrom(ChEditableBoneConstrainRoteteParams rb)
         {
+            this.LocalAxisMode = rb.LocalAxisMode;
             Array.Copy(rb.ConstrainRoteteLower, this.ConstrainRoteteLower, 3);
             Array.Copy(rb.ConstrainRoteteUpper, this.ConstrainRoteteUpper, 3);
             Array.Copy(rb.IsUseConstrain, this.IsUseConstrain, 3);

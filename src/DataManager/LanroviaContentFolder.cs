@@ -2,6 +2,7 @@ using Lanrovia.Common.CommonFormats;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Lanrovia.Common.DataManager
 {
@@ -171,9 +172,15 @@ namespace Lanrovia.Common.DataManager
             sw.WriteLine("FOLDER\t{0}", FolderName);
             foreach (var mo in this.children)
             {
-                if (mo.IsRemovableContent)
+                if (mo.IsRemovableContent && !(mo is LanroviaContentFolder))
                     sw.WriteLine("FILE\t{0}\t{1}\t{2}",
                         mo.ContentName, mo.ContentFileName, mo.ThumbnailFileName);
+            }
+            // A FOLDER line opens a folder inside the one read before it, so the subfolders
+            // follow the files.
+            foreach (var folder in this.children.OfType<LanroviaContentFolder>())
+            {
+                folder.WriteToString(sw);
             }
         }
 

@@ -570,7 +570,7 @@ namespace Lanrovia.Common.DataManager
         public bool AddMotionPack(MotionPack motionPack)
         {
             //同じファイル名のものはスキップする
-            if (motionPackList.Exists(mp => mp.FileName.Contains(motionPack.FileName)))
+            if (motionPackList.Exists(mp => mp.FileName.Equals(motionPack.FileName)))
             {
                 return false;
             }
@@ -735,7 +735,10 @@ namespace Lanrovia.Common.DataManager
 
         public void ExitLoader()
         {
-            loadWorker.tasks.Clear();
+            lock (loadWorker.Tasks)
+            {
+                loadWorker.tasks.Clear();
+            }
             loadWorker.isWorking = false;
             loadWorker.WakeUp();
         }
@@ -770,7 +773,10 @@ namespace Lanrovia.Common.DataManager
         {
             get
             {
-                return addedSongs.ToArray();
+                lock (addedSongs)
+                {
+                    return addedSongs.ToArray();
+                }
             }
         }
 
@@ -848,7 +854,10 @@ namespace Lanrovia.Common.DataManager
                             newMpo.SongInformation = si;
                             newMpo.AutoListAndPlay = task.AutoListAndPlay;
                             newMpo.AutoList = task.AutoList;
-                            manager.addedSongs.Add(si);
+                            lock (manager.addedSongs)
+                            {
+                                manager.addedSongs.Add(si);
+                            }
                         }
 
                         if (manager.LoadFinishing != null)
@@ -895,7 +904,10 @@ namespace Lanrovia.Common.DataManager
             newMpo = omm.CreateLanroviaPlayableObject();
             newMpo.AutoListAndPlay = slt.AutoListAndPlay;
             newMpo.AutoList = slt.AutoList;
-            manager.addedSongs.Add(newMpo.SongInformation);
+            lock (manager.addedSongs)
+            {
+                manager.addedSongs.Add(newMpo.SongInformation);
+            }
             if (manager.LoadFinishing != null) { manager.LoadFinishing(newMpo); }
 
             if (newMpo != null && playList != null)
@@ -925,9 +937,16 @@ namespace Lanrovia.Common.DataManager
                 {
                     if (!String.IsNullOrEmpty(list.FileName))
                     {
-                        using (StreamWriter writer = new StreamWriter(list.FileName))
+                        try
                         {
-                            list.SaveToFile(writer);
+                            using (StreamWriter writer = new StreamWriter(list.FileName))
+                            {
+                                list.SaveToFile(writer);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            LanroviaErrorManager.WriteError("", ex);
                         }
                     }
                 }

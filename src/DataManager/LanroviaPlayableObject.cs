@@ -104,6 +104,10 @@ namespace Lanrovia.Common.DataManager {
 			{
 				return nextCamWork.StartBeatTime;
 			}
+			if (ommFile == null)
+			{
+				return TimeManager.ComputeBeatTime(SongInformation.Duration, SongInformation.Beats);
+			}
 			return TimeManager.ComputeBeatTime(ommFile.Settings.Duration, ommFile.Beats);
 		}
 
@@ -235,6 +239,14 @@ namespace Lanrovia.Common.DataManager {
 						else if (sArray[0].Equals("DanceAndCamWorkFilePath") && sArray.Length == 2)
 						{
 							DanceAndCamWorkFilePath = sArray[1];
+						}
+						else if (sArray[0].Equals("RecommendedStageName") && sArray.Length == 2)
+						{
+							RecommendedStageName = sArray[1];
+						}
+						else if (sArray[0].Equals("RecommendedModelName") && sArray.Length == 2)
+						{
+							RecommendedModelName = sArray[1];
 						}
 					} catch {
 					}

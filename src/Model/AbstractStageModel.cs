@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Lanrovia.Common.DataManager;
 using System.IO;
@@ -225,7 +226,7 @@ namespace Lanrovia.Common.Model
                 else if (str[0].Equals("BackGroundImage") && str.Length == 3)
                 {
                     StageBackGround bg = new StageBackGround();
-                    bg.TranslateScale = Single.Parse(str[1]);
+                    bg.TranslateScale = Single.Parse(str[1], CultureInfo.InvariantCulture);
                     bg.FileName = str[2];
                     bg.BackGroundTextureIDNumber = -1;
                     stageBgList.Add(bg);
@@ -234,7 +235,7 @@ namespace Lanrovia.Common.Model
                 {
                     dropObject = new StageDropObject();
                     dropObject.ObjectCount = Int32.Parse(str[1]);
-                    dropObject.ObjectSize = Single.Parse(str[2]);
+                    dropObject.ObjectSize = Single.Parse(str[2], CultureInfo.InvariantCulture);
                     dropObject.FileName = str[3];
                     dropObject.ObjectTextureIndex = -1;
                 }
@@ -245,12 +246,12 @@ namespace Lanrovia.Common.Model
                         CtVector3D speedMin = new CtVector3D();
                         CtVector3D speedMax = new CtVector3D();
 
-                        speedMin.X = Single.Parse(str[1]);
-                        speedMax.X = Single.Parse(str[2]);
-                        speedMin.Y = Single.Parse(str[3]);
-                        speedMax.Y = Single.Parse(str[4]);
-                        speedMin.Z = Single.Parse(str[5]);
-                        speedMax.Z = Single.Parse(str[6]);
+                        speedMin.X = Single.Parse(str[1], CultureInfo.InvariantCulture);
+                        speedMax.X = Single.Parse(str[2], CultureInfo.InvariantCulture);
+                        speedMin.Y = Single.Parse(str[3], CultureInfo.InvariantCulture);
+                        speedMax.Y = Single.Parse(str[4], CultureInfo.InvariantCulture);
+                        speedMin.Z = Single.Parse(str[5], CultureInfo.InvariantCulture);
+                        speedMax.Z = Single.Parse(str[6], CultureInfo.InvariantCulture);
 
                         dropObject.MinSpeedRange = speedMin;
                         dropObject.MaxSpeedRange = speedMax;
@@ -260,19 +261,19 @@ namespace Lanrovia.Common.Model
                 {
                     if (this.dropObject != null)
                     {
-                        dropObject.ObjectFieldScale = Single.Parse(str[1]);
-                        dropObject.ObjectCreateHeight = Single.Parse(str[2]);
-                        dropObject.ObjectDeleteHeight = Single.Parse(str[3]);
-                        dropObject.ObjectGroundHeight = Single.Parse(str[4]);
+                        dropObject.ObjectFieldScale = Single.Parse(str[1], CultureInfo.InvariantCulture);
+                        dropObject.ObjectCreateHeight = Single.Parse(str[2], CultureInfo.InvariantCulture);
+                        dropObject.ObjectDeleteHeight = Single.Parse(str[3], CultureInfo.InvariantCulture);
+                        dropObject.ObjectGroundHeight = Single.Parse(str[4], CultureInfo.InvariantCulture);
                     }
                 }
                 else if (str[0].Equals("BackGroundColor") && str.Length == 5)
                 {
                     this.BackGroundColor = Color.FromArgb(
-                        (int)CtMath.Clamp(Single.Parse(str[1]) * 255, 0.0f, 255.0f),
-                        (int)CtMath.Clamp(Single.Parse(str[2]) * 255, 0.0f, 255.0f),
-                        (int)CtMath.Clamp(Single.Parse(str[3]) * 255, 0.0f, 255.0f),
-                        (int)CtMath.Clamp(Single.Parse(str[4]) * 255, 0.0f, 255.0f)
+                        (int)CtMath.Clamp(Single.Parse(str[1], CultureInfo.InvariantCulture) * 255, 0.0f, 255.0f),
+                        (int)CtMath.Clamp(Single.Parse(str[2], CultureInfo.InvariantCulture) * 255, 0.0f, 255.0f),
+                        (int)CtMath.Clamp(Single.Parse(str[3], CultureInfo.InvariantCulture) * 255, 0.0f, 255.0f),
+                        (int)CtMath.Clamp(Single.Parse(str[4], CultureInfo.InvariantCulture) * 255, 0.0f, 255.0f)
                     );
                 }
             }

@@ -83,7 +83,10 @@ namespace Lanrovia.Common.Song
         /// </summary>
         public bool IsSupportedAudioFile(string ext)
         {
-            return audioDecoders.ContainsKey(ext.ToLower());
+            lock (audioDecoders)
+            {
+                return audioDecoders.ContainsKey(ext.ToLower());
+            }
         }
 
 

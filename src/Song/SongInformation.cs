@@ -99,7 +99,7 @@ namespace Lanrovia.Common.Song
                     if (stFlag | edFlag | cotFlag)
                     {
                         battuta.RepetitiveSegments.Add(
-                            new RepetitiveSegmentInfo(this.SegmentInfo[j].Index, !stFlag, !edFlag));
+                            new RepetitiveSegmentInfo(this.SegmentInfo[j].Index, stFlag, edFlag));
                         if ((stFlag | edFlag))
                         {
                             battuta.SegmentCategory = BattutaSegmentCategory.SegmentChange;
