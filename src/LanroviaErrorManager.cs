@@ -159,9 +159,11 @@ namespace Lanrovia.Common
         /// </summary>
         public static bool ShowErrorDialogEx(string message)
         {
-            FormErrorMotion form = new FormErrorMotion(message);
-            form.ShowDialog();
-            return form.IsNextShow;
+            using (FormErrorMotion form = new FormErrorMotion(message))
+            {
+                form.ShowDialog();
+                return form.IsNextShow;
+            }
         }
 
         public static void ShowErrorDialog(string message, MessageBoxIcon icon)

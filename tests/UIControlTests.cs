@@ -53,7 +53,9 @@ namespace Lanrovia.Common.Tests.UI
 
                 selector.SetStateList(states.Take(2).ToList());
                 ClickAt(picture, 20, 200);
-                Assert.Equal((false, 2), (bar.Enabled, changed));
+                typeof(Control).GetMethod("OnMouseWheel", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(picture, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 20, -120) });
+                Assert.Equal((false, 0, 2), (bar.Enabled, bar.Value, changed));
                 Assert.Same(states[2], selector.SelectedState);
             }
         }

@@ -210,20 +210,19 @@ namespace Lanrovia.Common.Tests.UI
             {
                 dlg = UiDriver.Open("FormWarningDialog");
                 if (dlg == null) return false;
+                Assert.Equal("Notes on Using the Content", dlg.Text);
+                Assert.Equal(new[] { "a", "c" }, dlg.Controls.OfType<Label>().Select(l => l.Text));
+                Assert.Equal(new[] { a.ThumbnailBitmap, c.ThumbnailBitmap }, dlg.Controls.OfType<PictureBox>().Select(p => p.BackgroundImage));
+                var messages = dlg.Controls.OfType<TextBox>().ToList();
+                Assert.Equal(new[] { "English: a", "English: c" }, messages.Select(t => t.Text));
+                Assert.True(dlg.Controls.OfType<Button>().Single().Top > messages[1].Bottom);
+                Assert.True(messages[1].Top > messages[0].Bottom);
                 UiDriver.Click(dlg.Controls.OfType<Button>().Single());
                 return true;
             });
             var result = R.ShowOutputWarningDialog(null, new List<ILanroviaContentObject> { a, null, new Content("b", false), c });
             drive.Check();
             Assert.Equal(DialogResult.OK, result);
-            Assert.Equal("Notes on Using the Content", dlg.Text);
-            Assert.Equal(new[] { "a", "c" }, dlg.Controls.OfType<Label>().Select(l => l.Text));
-            Assert.Equal(new[] { a.ThumbnailBitmap, c.ThumbnailBitmap }, dlg.Controls.OfType<PictureBox>().Select(p => p.BackgroundImage));
-            var messages = dlg.Controls.OfType<TextBox>().ToList();
-            Assert.Equal(new[] { "English: a", "English: c" }, messages.Select(t => t.Text));
-            Assert.True(dlg.Controls.OfType<Button>().Single().Top > messages[1].Bottom);
-            Assert.True(messages[1].Top > messages[0].Bottom);
-            dlg.Dispose();
 
             drive = new UiDriver(() => throw new Exception("a dialog was shown for no warning"));
             result = R.ShowOutputWarningDialog(null, new List<ILanroviaContentObject> { new Content("b", false) });
@@ -249,6 +248,15 @@ namespace Lanrovia.Common.Tests.UI
                 drive.Check();
                 Assert.Equal(DialogResult.OK, result);
                 Assert.True(seen.IsSet);
+            }
+        }
+
+        [Fact]
+        public void AsyncTaskThatThrowsClosesWithAbort()
+        {
+            using (var dlg = new FormAsyncTask(f => { throw new InvalidOperationException("task failed"); }, null))
+            {
+                Assert.Equal(DialogResult.Abort, dlg.ShowDialog());
             }
         }
 

@@ -145,6 +145,7 @@ namespace Lanrovia.Common.Tests.UI
             R.AddImageResource("uitest.png", new Bitmap(5, 5));
             R.AddImageResource("uitest.png");
             R.AddImageResource("missing.png");
+            R.AddImageResource("memory.png", new Bitmap(5, 4));
             Assert.Null(R.GetImageResource("missing.png"));
             Assert.Equal(new Size(3, 2), R.GetImageResource("uitest.png").Size);
 
@@ -152,9 +153,10 @@ namespace Lanrovia.Common.Tests.UI
             R.WriteToStream(new BinaryWriter(stream));
             stream.Position = 0;
             var reader = new BinaryReader(stream);
-            Assert.Equal((1, "uitest.png"), (reader.ReadInt32(), reader.ReadString()));
+            Assert.Equal((2, "uitest.png", "memory.png"), (reader.ReadInt32(), reader.ReadString(), reader.ReadString()));
             byte[] file = File.ReadAllBytes(Path.Combine(R.ImageResourceDirectory, "uitest.png"));
             Assert.Equal(file, reader.ReadBytes((int)reader.ReadInt64()));
+            Assert.Equal(new Size(5, 4), new Bitmap(new MemoryStream(reader.ReadBytes((int)reader.ReadInt64()))).Size);
             R.ClearResources();
         }
     }

@@ -118,9 +118,9 @@ namespace Lanrovia.Common.UI
             lContentName.Location = new System.Drawing.Point(rect.X, rect.Y);
             PbThumnail.Location = new System.Drawing.Point(rect.X, rect.Y + 18);
             tbMessage.Location = new System.Drawing.Point(PbThumnail.Right + 10, PbThumnail.Top);
-            // The width is measured from the row's left edge. With X 10 and a width of 478, the
-            // thumbnail ends at 76, the text box starts at 86 and is 392 wide.
-            tbMessage.Size = new System.Drawing.Size(rect.Width - tbMessage.Left, PbThumnail.Height);
+            // The text box reaches the row's right edge. With X 10 and a width of 478, the
+            // thumbnail ends at 76, the text box starts at 86 and is 402 wide.
+            tbMessage.Size = new System.Drawing.Size(rect.Right - tbMessage.Left, PbThumnail.Height);
         }
     }
 }

@@ -120,7 +120,8 @@ namespace Lanrovia.Common.UI
         {
             // A downward notch has a Delta of -120, which adds 24 to Value. CtMath.Clamp is given
             // the range 0 to Maximum - LargeChange, and setting Value raises ValueChanged, which
-            // repaints.
+            // repaints. A disabled bar means everything fits, so the wheel does not scroll.
+            if (!vScroll.Enabled) return;
             int value = vScroll.Value - e.Delta / 5;
             value = CtMath.Clamp(value, 0, vScroll.Maximum - vScroll.LargeChange);
             vScroll.Value = value;
@@ -147,9 +148,9 @@ namespace Lanrovia.Common.UI
             try
             {
                 // With 2 columns, 5 states and 120-pixel cells: (5 + 1) / 2 = 3 rows, so 360
-                // pixels. If the box is narrower than one cell the column count is 0, the division
-                // throws, and the catch returns 1.
-                int columnCount = picMainScreen.ClientSize.Width / selectorSize.Width;
+                // pixels. A box narrower than one cell still has one column, as in
+                // getSelectorRegion.
+                int columnCount = Math.Max(1, picMainScreen.ClientSize.Width / selectorSize.Width);
                 return ((stateList.Count + columnCount - 1) / columnCount) * selectorSize.Height;
             }
             catch
@@ -162,8 +163,8 @@ namespace Lanrovia.Common.UI
         {
             int total = totalItemHeight();
             // Value then spans pixel offsets; for example, 600 pixels of content in a 239-pixel
-            // box gives Maximum 600 and LargeChange 239. When everything fits, the bar is only
-            // disabled.
+            // box gives Maximum 600 and LargeChange 239. When everything fits, the bar is disabled
+            // and scrolled back to the top.
             if (total > picMainScreen.ClientSize.Height)
             {
                 vScroll.Enabled = true;
@@ -173,12 +174,13 @@ namespace Lanrovia.Common.UI
             else
             {
                 vScroll.Enabled = false;
+                vScroll.Value = 0;
             }
         }
 
         private Rectangle getSelectorRegion(int index)
         {
-            // Math.Max keeps at least one column here, unlike totalItemHeight. Example: a
+            // Math.Max keeps at least one column here, as in totalItemHeight. Example: a
             // 330-pixel width and 160x120 cells give 2 columns. Index 3 then lands at column 1,
             // row 1, which is (160, 120), and a scroll Value of 50 moves it to (160, 70).
             int columnCount = Math.Max(1, picMainScreen.ClientSize.Width / selectorSize.Width);

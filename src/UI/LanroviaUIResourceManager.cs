@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using PririVel.UIControl2D;
 using Lanrovia.Common.CommonFormats;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 using System.IO;
 using Lanrovia.Common.DataManager;
@@ -106,6 +107,16 @@ namespace Lanrovia.Common.UI
                         }
                     }
 
+                }
+                else
+                {
+                    // An image added as a bitmap has no file: its data is written as PNG.
+                    using (var ms = new MemoryStream())
+                    {
+                        imageResourceDictionary[name].Save(ms, ImageFormat.Png);
+                        bw.Write(ms.Length);
+                        bw.Write(ms.ToArray());
+                    }
                 }
             }
         }
@@ -536,8 +547,10 @@ namespace Lanrovia.Common.UI
 
             if (warningObjects.Count == 0) return DialogResult.OK;
 
-            var dlg = new FormWarningDialog(warningObjects);
-            return dlg.ShowDialog(owner);
+            using (var dlg = new FormWarningDialog(warningObjects))
+            {
+                return dlg.ShowDialog(owner);
+            }
         }
     }
 }

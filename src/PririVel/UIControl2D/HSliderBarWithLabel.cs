@@ -22,6 +22,12 @@ namespace PririVel.UIControl2D
         {
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) dFont.Dispose();
+            base.Dispose(disposing);
+        }
+
         public string Label
         {
             get

@@ -3,7 +3,8 @@
  * receiving this form as its argument. The task and the dialog share state only through fields:
  * ProgressMessage is copied to the label on each timer tick, and IsCanceled is raised by Cancel or
  * by a close request. A 20 ms polling timer closes the dialog with DialogResult.OK once the call
- * has completed, and until then closing is refused. Minimizing the dialog hides its owner.
+ * has completed, or with Abort when it threw, and until then closing is refused. Minimizing the
+ * dialog hides its owner.
  */
 using System;
 using System.Windows.Forms;
@@ -11,6 +12,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
+using Lanrovia.Common;
 using Lanrovia.Common.UI;
 
 namespace Torsavia.UI
@@ -135,8 +137,19 @@ namespace Torsavia.UI
             }
             if (syncRes.IsCompleted)
             {
-
-                DialogResult = DialogResult.OK;
+                // EndInvoke ends the call and rethrows what the task threw; a failed task closes
+                // the dialog with Abort.
+                timerPolling.Stop();
+                try
+                {
+                    asyncTask.EndInvoke(syncRes);
+                    DialogResult = DialogResult.OK;
+                }
+                catch (Exception ex)
+                {
+                    LanroviaErrorManager.WriteError("FormAsyncTask", ex);
+                    DialogResult = DialogResult.Abort;
+                }
                 Close();
             }
         }
@@ -151,12 +164,12 @@ namespace Torsavia.UI
 
         private void FormAsyncTask_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Any close attempt counts as a cancel request; it is refused while the task runs, and
-            // the timer closes the form afterwards.
-            isCanceled = true;
-            bCancel.Enabled = false;
+            // A close attempt while the task runs counts as a cancel request and is refused; the
+            // timer closes the form afterwards.
             if (!syncRes.IsCompleted)
             {
+                isCanceled = true;
+                bCancel.Enabled = false;
                 e.Cancel = true;
             }
         }
