@@ -196,7 +196,7 @@ namespace Lanrovia.Common.Analyze
 
             // The rate falls with the step: 0.8/sqrt(2) ≈ 0.566 at t=1 and 0.8/sqrt(100) = 0.08 at
             // t=99.
-            double learnRatio0 = ((double)0.8 / Math.Sqrt(t + 1));
+            double learnRatio0 = (0.8 / Math.Sqrt(t + 1));
             double dist = Math.Sqrt(
                 Math.Pow(w1.Location.X - w2.Location.X, 2) +
                 Math.Pow(w1.Location.Y - w2.Location.Y, 2));
@@ -252,19 +252,19 @@ namespace Lanrovia.Common.Analyze
             }
             if (noneOverlap)
             {
-                var ems = new List<CtvSomData>();
-                ems.AddRange(inputs);
+                var sortedInputs = new List<CtvSomData>();
+                sortedInputs.AddRange(inputs);
 
                 // Inputs nearest to their first-pass winner come first, so the best fits keep
                 // their winner and worse ones move on to the nearest free neuron.
-                ems.Sort((s1,s2)=>
+                sortedInputs.Sort((s1,s2)=>
                 {
                     double dist1 = DistanceMethod(s1.SomVector,s1.ArrangedNeuron.SomVector);
                     double dist2 = DistanceMethod(s2.SomVector,s2.ArrangedNeuron.SomVector);
                     return Math.Sign(dist1 - dist2);
                 });
 
-                foreach (var input in ems)
+                foreach (var input in sortedInputs)
                 {
                     CtvSomNeuron minNeuron = neurons[0];
                     
@@ -410,14 +410,14 @@ namespace Lanrovia.Common.Analyze
         /// </summary>
         void computeNearestNeuron(object obj)
         {
-            var obj2 = (ComputeNearestNeuronData)obj;
+            var data = (ComputeNearestNeuronData)obj;
 
-            var minInputNeuron = neuronSegment[obj2.Index][0];
+            var minInputNeuron = neuronSegment[data.Index][0];
             double minDistSq = double.MaxValue;
             {
-                foreach (var va in neuronSegment[obj2.Index])
+                foreach (var va in neuronSegment[data.Index])
                 {
-                    double dist = DistanceMethod(obj2.Input.SomVector, va.SomVector);
+                    double dist = DistanceMethod(data.Input.SomVector, va.SomVector);
 
                     if (dist < minDistSq)
                     {
@@ -426,8 +426,8 @@ namespace Lanrovia.Common.Analyze
                     }
                 }
             }
-            minDists[obj2.Index] = minDistSq;
-            minNeuron[obj2.Index] = minInputNeuron;
+            minDists[data.Index] = minDistSq;
+            minNeuron[data.Index] = minInputNeuron;
         }
     }
 }

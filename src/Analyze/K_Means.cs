@@ -93,11 +93,9 @@ namespace Lanrovia.Common.Analyze
             ClusterCount = clusterCount;
 
             Random rand = new Random(1024);
-            int i = 0;
             foreach (IKMeansElemnet e in elementList)
             {
                 e.ElementID = rand.Next(ClusterCount);
-                i++;
             }
 
             centerElements.Clear();

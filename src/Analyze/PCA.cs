@@ -43,7 +43,7 @@ namespace Lanrovia.Common.Analyze
             }
             // Comparing p2 to p1 sorts in descending order; Math.Sign keeps the comparer's result
             // at -1, 0 or 1.
-            evps.Sort((p1, p2) => { return (int)Math.Sign(p2.Value - p1.Value); });
+            evps.Sort((p1, p2) => { return Math.Sign(p2.Value - p1.Value); });
             return evps;
         }
     }

@@ -272,17 +272,16 @@ namespace Lanrovia.Common.Analyze
         }
         public void LearnInnerNeuron(double o, double d, double Alpha)
         {
-            var iN = this;
-            var oj = iN.Input.GetOutput();
+            var oj = Input.GetOutput();
             // Error term of the inner neuron, its sigmoid derivative times the connecting weight
             // and the output neuron's d: with oj = 0.5, weight 0.4 and d = 0.032 it is
             // 0.25*0.4*0.032 = 0.0032.
-            double dj = oj * (1 - oj) * iN.Weight * d;
-            for (int j = 0; j < iN.Input.InputCount; j++)
+            double dj = oj * (1 - oj) * Weight * d;
+            for (int j = 0; j < Input.InputCount; j++)
             {
-                iN.Input[j].DeltaWeight += Alpha * iN.Input[j].Input.GetOutput() * dj;
+                Input[j].DeltaWeight += Alpha * Input[j].Input.GetOutput() * dj;
             }
-            iN.Input.DeltaV += Alpha * (-1) * dj;
+            Input.DeltaV += Alpha * (-1) * dj;
             Signal.Set();
         }
         public void Wait()
