@@ -213,8 +213,8 @@ namespace Lanrovia.Common.DanceMotion
         }
         public bool ReadFromBinary(BinaryReader br) {
             bool isSuccess = false;
-            float v0 = br.ReadSingle();
-            if (v0 == anzVersion) {
+            float version = br.ReadSingle();
+            if (version == anzVersion) {
                 int count = br.ReadInt32();
                 for (int i = 0; i < count; i++) {
                     LeftFootTrajectory.Add(this.readVector3D(br));
@@ -300,21 +300,21 @@ namespace Lanrovia.Common.DanceMotion
 
                     if (i == 0) {
                         //初期方向取得
-                        InitialDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), "OMP.LOWER_BODY");
-                        InitialRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), "OMP.ROOT");
+                        InitialDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), BoneNames.LOWERBODY);
+                        InitialRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), BoneNames.ROOT);
                     }
 
                     if (i >= motion.BeatCount - 0.75f) {
                         if (!isFirstDirection) {
                             //ビートのルートの方向取得
-                            LastBeatRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), "OMP.ROOT");
+                            LastBeatRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), BoneNames.ROOT);
                             isFirstDirection = true;
                         }
                     }
                 }
 
-                LastDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), "OMP.LOWER_BODY");
-                LastRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), "OMP.ROOT");
+                LastDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), BoneNames.LOWERBODY);
+                LastRootDirection = dancer.RotateVectorByBone(new CtVector3D(0, 0, -1), BoneNames.ROOT);
 
 
                 //ファイルに保存
@@ -761,21 +761,21 @@ namespace Lanrovia.Common.DanceMotion
                 if (arr.Length < 3) {
                     resStates.Add(this.boneStateTable[s].GetHorizontalInversion());
                 } else if (arr[1].Equals("L")) {
-                    string tmp = arr[0] + ".R";
+                    string mirroredName = arr[0] + ".R";
                     for (int j = 2; j < arr.Length; j++) {
-                        tmp += "." + arr[j];
+                        mirroredName += "." + arr[j];
                     }
-                    if (this.boneStateTable.ContainsKey(tmp))
-                        resStates.Add(this.boneStateTable[tmp].GetHorizontalInversion());
+                    if (this.boneStateTable.ContainsKey(mirroredName))
+                        resStates.Add(this.boneStateTable[mirroredName].GetHorizontalInversion());
                     else
                         resStates.Add(this.boneStateTable[s].GetHorizontalInversion());
                 } else if (arr[1].Equals("R")) {
-                    string tmp = arr[0] + ".L";
+                    string mirroredName = arr[0] + ".L";
                     for (int j = 2; j < arr.Length; j++) {
-                        tmp += "." + arr[j];
+                        mirroredName += "." + arr[j];
                     }
-                    if (this.boneStateTable.ContainsKey(tmp))
-                        resStates.Add(this.boneStateTable[tmp].GetHorizontalInversion());
+                    if (this.boneStateTable.ContainsKey(mirroredName))
+                        resStates.Add(this.boneStateTable[mirroredName].GetHorizontalInversion());
                     else
                         resStates.Add(this.boneStateTable[s].GetHorizontalInversion());
                 } else {

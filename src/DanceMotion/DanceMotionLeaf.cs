@@ -74,9 +74,9 @@ namespace Lanrovia.Common.DanceMotion
             foreach (DancePose pose in Poses)
             {
                 hashSrc.Append(pose.FootState.ToString());
-                foreach (string name2 in pose.BoneNames)
+                foreach (string boneName in pose.BoneNames)
                 {
-                    BoneState state = pose[name2];
+                    BoneState state = pose[boneName];
                     hashSrc.Append(state.Rotate.X + state.Rotate.Y + state.Rotate.Z + state.Rotate.W);
                 }
             }
@@ -136,11 +136,11 @@ namespace Lanrovia.Common.DanceMotion
             double interval = ((double)(cPoses.Length - 1) * beatTime) / (double)BeatCount;
 
             //負のマージン
-            int leftInd = (int)Math.Floor((double)interval);
+            int leftInd = (int)Math.Floor(interval);
             //正のマージン
             int rightInd = leftInd + 1;
 
-            double beatBetween = interval - (double)leftInd;
+            double beatBetween = interval - leftInd;
 
             if (rightInd >= cPoses.Length)
             {
