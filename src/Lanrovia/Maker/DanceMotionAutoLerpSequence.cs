@@ -147,18 +147,18 @@ namespace Lanrovia.Maker
                 if (beatTime > sum + this.Motions[index].BeatCount - 1)
                 {
                     float rate = (float)(beatTime - (sum + this.Motions[index].BeatCount - 1));
-                    var nexmotion = this.Motions[index + 1];
-                    var nmLeaf = nexmotion as IDanceMotionLeaf;
+                    var nextMotion = this.Motions[index + 1];
+                    var nmLeaf = nextMotion as IDanceMotionLeaf;
                     if (nmLeaf != null)
                     {
                         nmLeaf.IsHorizontialInversed = horizontalArray[index + 1];
                     }
 
-                    var nextpose = nexmotion.FirstPose;
-                    var crtLaaf = this.Motions[index] as IDanceMotionLeaf;
-                    if (crtLaaf != null)
+                    var nextpose = nextMotion.FirstPose;
+                    var currentLeaf = this.Motions[index] as IDanceMotionLeaf;
+                    if (currentLeaf != null)
                     {
-                        crtLaaf.IsHorizontialInversed = horizontalArray[index];
+                        currentLeaf.IsHorizontialInversed = horizontalArray[index];
                     }
 
                     var pose = DancePose.Interpolate(this.Motions[index].GetPose(beatTime - sum), nextpose, ParameterConverter.ConvertSlowInSlowOut(rate));
@@ -167,20 +167,20 @@ namespace Lanrovia.Maker
                 }
                 else
                 {
-                    var crtLaaf = this.Motions[index] as IDanceMotionLeaf;
-                    if (crtLaaf != null)
+                    var currentLeaf = this.Motions[index] as IDanceMotionLeaf;
+                    if (currentLeaf != null)
                     {
-                        crtLaaf.IsHorizontialInversed = horizontalArray[index];
+                        currentLeaf.IsHorizontialInversed = horizontalArray[index];
                     }
                     return this.Motions[index].GetPose(beatTime - sum);
                 }
             }
             else
             {
-                 var crtLaaf = this.Motions[index] as IDanceMotionLeaf;
-                 if (crtLaaf != null)
+                 var currentLeaf = this.Motions[index] as IDanceMotionLeaf;
+                 if (currentLeaf != null)
                  {
-                     crtLaaf.IsHorizontialInversed = horizontalArray[index];
+                     currentLeaf.IsHorizontialInversed = horizontalArray[index];
                  }
                 return this.Motions[index].GetPose(beatTime - sum);
             }
@@ -236,18 +236,18 @@ namespace Lanrovia.Maker
             var mManager = LanroviaDataManager.GetManager();
             List<IDanceMotion> motions = new List<IDanceMotion>();
             DanceMotionAutoLerpSequence retMotion = null;
-            string[] tmps = danceText.Split(new char[] { ':' });
-            if (tmps.Length > 2)
+            string[] fields = danceText.Split(new char[] { ':' });
+            if (fields.Length > 2)
             {
-                if (tmps[0].Equals("DanceMotionAutoLerpSequence"))
+                if (fields[0].Equals("DanceMotionAutoLerpSequence"))
                 {
                     /// ３番目以降にそのまま各データが入ってるはず
-                    for (int i = 2; i < tmps.Length; i++)
+                    for (int i = 2; i < fields.Length; i++)
                     {
                         bool find = false;
                         foreach (var item in mManager.MotionList)
                         {
-                            if (item.Name.Equals(tmps[i]))
+                            if (item.Name.Equals(fields[i]))
                             {
                                 motions.Add(item);
                                 find = true;
@@ -256,19 +256,19 @@ namespace Lanrovia.Maker
                         }
                         if (!find)
                         {
-                            throw new Exception(Api.GetMD5String(tmps[i]));
+                            throw new Exception(Api.GetMD5String(fields[i]));
                         }
                     }
                     retMotion = new DanceMotionAutoLerpSequence(motions.ToArray());
                 }
-                else if (tmps[0].Equals("DanceMotionAutoLerpSequence_F2"))
+                else if (fields[0].Equals("DanceMotionAutoLerpSequence_F2"))
                 {
-                    for (int i = 3; i < tmps.Length; i += 2)
+                    for (int i = 3; i < fields.Length; i += 2)
                     {
                         bool find = false;
                         foreach (var item in mManager.MotionList)
                         {
-                            if (item.Name.Equals(tmps[i]))
+                            if (item.Name.Equals(fields[i]))
                             {
                                 motions.Add(item);
                                 find = true;
@@ -277,30 +277,30 @@ namespace Lanrovia.Maker
                         }
                         if (!find)
                         {
-                            throw new Exception(Api.GetMD5String(tmps[i]));
+                            throw new Exception(Api.GetMD5String(fields[i]));
                         }
                     }
                     retMotion = new DanceMotionAutoLerpSequence(motions.ToArray());
                 }
-                else if (tmps[0].Equals("DanceMotionAutoLerpSequence_F3"))
+                else if (fields[0].Equals("DanceMotionAutoLerpSequence_F3"))
                 {
                     List<bool> flags = new List<bool>();
-                    for (int i = 3; i < tmps.Length; i += 3)
+                    for (int i = 3; i < fields.Length; i += 3)
                     {
                         bool find = false;
                         foreach (var item in mManager.MotionList)
                         {
-                            if (item.Name.Equals(tmps[i]))
+                            if (item.Name.Equals(fields[i]))
                             {
                                 motions.Add(item);
-                                flags.Add(bool.Parse(tmps[i + 1]));
+                                flags.Add(bool.Parse(fields[i + 1]));
                                 find = true;
                                 break;
                             }
                         }
                         if (!find)
                         {
-                            throw new Exception(Api.GetMD5String(tmps[i]));
+                            throw new Exception(Api.GetMD5String(fields[i]));
                         }
                     }
                     retMotion = new DanceMotionAutoLerpSequence(motions.ToArray(), flags.ToArray());
@@ -323,14 +323,14 @@ namespace Lanrovia.Maker
         /// <returns></returns>
         static public DanceMotionAutoLerpSequence CreateMotionSequenceWithEmmbededMotions(IDanceMotion baseMotion, List<DanceMotion> emMotions, int changeCount, int changeTimes, DanceMotionMotionChangeStartPosition pos)
         {
-            var baseArray = (baseMotion as DanceMotionAutoLerpSequence);
-            if (baseArray == null)
+            var baseSequence = baseMotion as DanceMotionAutoLerpSequence;
+            if (baseSequence == null)
             {
                 return null;
             }
             var mManager = LanroviaDataManager.GetManager();
 
-            List<IDanceMotion> motions = baseArray.GetMotionList();
+            List<IDanceMotion> motions = baseSequence.GetMotionList();
             if (emMotions.Count > 0)
             {
                 for (int j = 0; j < changeCount; j++)
@@ -393,7 +393,7 @@ namespace Lanrovia.Maker
 
                 }
             }
-            return new DanceMotionAutoLerpSequence(motions.ToArray(), (bool[])baseArray.horizontalArray?.Clone());
+            return new DanceMotionAutoLerpSequence(motions.ToArray(), (bool[])baseSequence.horizontalArray?.Clone());
         }
 
 
