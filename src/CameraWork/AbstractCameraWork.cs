@@ -130,9 +130,9 @@ namespace Lanrovia.Common.CameraWork
             {
                 if (cameraCtrl.CameraPosition.Y < 0)
                 {
-                    CtVector3D tmp = cameraCtrl.CameraPosition;
-                    tmp.Y = 0;
-                    cameraCtrl.CameraPosition = tmp;
+                    CtVector3D position = cameraCtrl.CameraPosition;
+                    position.Y = 0;
+                    cameraCtrl.CameraPosition = position;
                 }
             }
             lastMousePos = e.Location;

@@ -81,14 +81,14 @@ namespace Lanrovia.Common.CameraWork
                     ModelWriter.WriteVector3(bw, lcw.StartPos);
                     ModelWriter.WriteVector3(bw, lcw.EndPos);
                     break;
-                case "ParameterCameraWork":
+                case ParameterCameraWork.TypeName:
                     (CameraWork as ParameterCameraWork).WriteToBinary(bw); 
                     break;
                 default:
                     break;
             }
             bw.Write((byte)CameraWork.CameraEyeSightMode);
-            bw.Write((int)CameraWork.CameraEyeSightDelay);
+            bw.Write(CameraWork.CameraEyeSightDelay);
             bw.Write(StartBeatTime);
             bw.Write(CameraWork.IsResetPosition);
             bw.Write(CameraWork.LerpWithMusicTime);

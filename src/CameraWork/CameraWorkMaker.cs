@@ -28,7 +28,7 @@ namespace Lanrovia.Common.CameraWork
                     }
                     lastselectedCamera = camera;
                     
-                    CameraWorkContainer cmCw = new CameraWorkContainer((double)btInfo.Time, "CameraWork" + cameraCount, camera.Clone(camCtrl));
+                    CameraWorkContainer cmCw = new CameraWorkContainer(btInfo.Time, "CameraWork" + cameraCount, camera.Clone(camCtrl));
                     cameraCount+=1;
                     ret.Add(cmCw);
 

@@ -563,8 +563,7 @@ namespace Lanrovia.Common.CameraWork
         {
             int bc = cbr.ReadInt32();
 
-            ParameterCameraWork rcam = this;
-            rcam.BeatCount = bc;
+            BeatCount = bc;
 
             int pc = cbr.ReadInt32();
             for (int i = 0; i < pc; i++)
@@ -592,7 +591,7 @@ namespace Lanrovia.Common.CameraWork
                     cbr.BaseStream.Seek(dataLen, SeekOrigin.Current);
                 }
 
-                rcam.AddParameter(p, p.FrameNumber);
+                AddParameter(p, p.FrameNumber);
             }
         }
     }
