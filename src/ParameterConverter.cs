@@ -19,12 +19,12 @@ namespace Lanrovia.Common
             // For example, t = 0.25 on the 11-entry table gives 2.5, so index 2, blending 0.07 and
             // 0.15 halfway to 0.11. Any t of 1 or more returns the last entry.
             int baseIndex = (int)Math.Floor(t * (table.Length - 1));
-            int target = baseIndex + 1;
-            if (target >= table.Length) return table[table.Length - 1];
+            int nextIndex = baseIndex + 1;
+            if (nextIndex >= table.Length) return table[table.Length - 1];
             float value0 = table[baseIndex];
-            float value1 = table[target];
-            float temp = (t * (table.Length - 1)) - baseIndex;
-            return (1 - temp) * value0 + temp * value1;
+            float value1 = table[nextIndex];
+            float fraction = (t * (table.Length - 1)) - baseIndex;
+            return (1 - fraction) * value0 + fraction * value1;
         }
 
         public static float ConvertSlowInSlowOut(float t)
