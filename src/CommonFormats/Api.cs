@@ -390,7 +390,7 @@ namespace Lanrovia.Common.CommonFormats
             using (StreamReader sr = new StreamReader(fileName))
             {
 
-                LoadTuneSetting(sr as TextReader);
+                LoadTuneSetting(sr);
             }
         }
 
@@ -462,7 +462,7 @@ namespace Lanrovia.Common.CommonFormats
                         mt.Read(tr);
                         this.Materials.Add(mt);
                     }
-                    else if (lower.Equals("begin_camerabarrier"))
+                    else if (lower.Equals(ChCameraBarrier.BeginTag))
                     {
                         ChCameraBarrier mt = new ChCameraBarrier();
                         mt.Read(tr);

@@ -48,11 +48,11 @@ namespace Lanrovia.Common.CommonFormats
 
                 foreach (MotionPack mp in this.useMotionPacks)
                 {
-                    foreach (IDanceMotionLeaf difference in mp.Motions)
+                    foreach (IDanceMotionLeaf leaf in mp.Motions)
                     {
-                        if (this.useMotions.Contains(difference))
+                        if (this.useMotions.Contains(leaf))
                         {
-                            ret.Add(difference);
+                            ret.Add(leaf);
                         }
                     }
                 }
