@@ -224,7 +224,7 @@ namespace Lanrovia.Common.DataManager
                     bw.Write(headerData.Length);
                     bw.Write(headerData);
 
-                    MemoryStream ms2;
+                    MemoryStream msCompressed;
                     using (MemoryStream msObject = new MemoryStream())
                     using (BinaryWriter bwObject = new BinaryWriter(msObject))
                     {
@@ -235,9 +235,9 @@ namespace Lanrovia.Common.DataManager
 
                         msObject.Close();
                         byte[] objectDataBefore = msObject.ToArray();
-                        ms2 = Api.CompresStream(objectDataBefore);
-                        ms2.Close(); 
-                        byte[] objectData = ms2.ToArray();
+                        msCompressed = Api.CompresStream(objectDataBefore);
+                        msCompressed.Close(); 
+                        byte[] objectData = msCompressed.ToArray();
                         bw.Write(objectData.Length);
                         bw.Write(objectDataBefore.Length);
                         bw.Write(objectData);

@@ -80,9 +80,9 @@ namespace Lanrovia.Common.DataManager {
 						this.ListName = sArray[1];
 					} else if (sArray[0].Equals("Path") && sArray.Length == 2) {
 						foreach (var po in LanroviaDataManager.GetManager().PlayableObjectList) {
-							var pTemp = Path.GetFileName(sArray[1]);
-							var oTemp = Path.GetFileName(po.SavedFileName);
-							if (pTemp.Equals(oTemp)) {
+							var listedFileName = Path.GetFileName(sArray[1]);
+							var objectFileName = Path.GetFileName(po.SavedFileName);
+							if (listedFileName.Equals(objectFileName)) {
 								playList.Add(po);
 								break;
 							}

@@ -255,10 +255,9 @@ namespace Lanrovia.Common.DataManager {
 				var manager = LanroviaDataManager.GetManager();
 
 				if (string.IsNullOrEmpty(siHash)) {
-					var siName = songInfoName;
 					foreach (var info in manager.SongInformationList) {
 						try {
-							if (siName.Equals(info.ToString())) {
+							if (songInfoName.Equals(info.ToString())) {
 								SongInformation = info;
 								break;
 							}
@@ -267,10 +266,9 @@ namespace Lanrovia.Common.DataManager {
 						}
 					}
 				} else {
-					var hash = siHash;
 					foreach (var si in manager.SongInformationList) {
 						try {
-							if (hash.Equals(si.FileHash)) {
+							if (siHash.Equals(si.FileHash)) {
 								SongInformation = si;
 								break;
 							}
@@ -339,8 +337,8 @@ namespace Lanrovia.Common.DataManager {
 				using (BinaryWriter bw = new BinaryWriter(ms)) {
 					writeLips(bw);
 				}
-				var camWorkBase64 = Convert.ToBase64String(ms.ToArray());
-				tw.WriteLine("Lips\t{0}", camWorkBase64);
+				var lipsBase64 = Convert.ToBase64String(ms.ToArray());
+				tw.WriteLine("Lips\t{0}", lipsBase64);
 			}
 		}
 
@@ -353,8 +351,8 @@ namespace Lanrovia.Common.DataManager {
 
 			MemoryStream ms = new System.IO.MemoryStream();
 			BinaryWriter bw = new BinaryWriter(ms);
-			float mmdVersion = 1.0f;
-			bw.Write(mmdVersion);
+			float version = 1.0f;
+			bw.Write(version);
 			bw.Write(songlips.Count);
 			foreach (CmLip lp in songlips) {
 				lp.WriteToBinary(bw);
@@ -371,7 +369,7 @@ namespace Lanrovia.Common.DataManager {
 		/// <param name="br"></param>
 		void readLips(BinaryReader br) {
 			int dataLength = br.ReadInt32();
-			float mmdVersion = br.ReadSingle();
+			float version = br.ReadSingle();
 			int lipCount = br.ReadInt32();
 			for (int i = 0; i < lipCount; i++) {
 				CmLip lp = new CmLip();
