@@ -5,17 +5,17 @@ namespace Lanrovia.Common.Movie
 {
     public class MovieEncoderManager
     {
-        private static MovieEncoderManager decManager = null;
+        private static MovieEncoderManager encManager = null;
 
         public static MovieEncoderManager Manager
         {
             get
             {
-                if (decManager == null)
+                if (encManager == null)
                 {
-                    decManager = new MovieEncoderManager();
+                    encManager = new MovieEncoderManager();
                 }
-                return decManager;
+                return encManager;
             }
         }
 

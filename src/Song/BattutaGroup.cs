@@ -150,8 +150,7 @@ namespace Lanrovia.Common.Song
         {
             get
             {
-                var list = new List<Battuta>(ChildGroup.SelectMany(group => group.AllLeaves).Concat(Leaves).Distinct());
-                return list;
+                return new List<Battuta>(ChildGroup.SelectMany(group => group.AllLeaves).Concat(Leaves).Distinct());
             }
         }
 

@@ -132,7 +132,7 @@ namespace Lanrovia.Common.Song
                 if (inID3v2[0] == 'I' && inID3v2[1] == 'D' && inID3v2[2] == '3')
                 {
                     int size = inID3v2[6] * 0x200000 + inID3v2[7] * 0x4000 + inID3v2[8] * 0x80 + inID3v2[9];
-                    fs.Seek((int)size, SeekOrigin.Current);
+                    fs.Seek(size, SeekOrigin.Current);
 
                     length -= (10 + size); // 先頭の(10 + id3v2.size)byteを解凍対象外にする
                     isHaveID3v2 = true;
