@@ -296,12 +296,12 @@ namespace Lanrovia.Common.Model
 
         public string GetOutputWarningMessage(MchaLanguageID langId)
         {
-            ModelStringData cTmsg = outputWarningMessage.Find(
+            ModelStringData message = outputWarningMessage.Find(
                 delegate(ModelStringData ms) { return (ms.LanguageID == (int)langId); }
             );
-            if (cTmsg!=null)
+            if (message!=null)
             {
-                return cTmsg.Text;
+                return message.Text;
             }
             return "";
         }
