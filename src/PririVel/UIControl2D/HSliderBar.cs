@@ -275,7 +275,7 @@ namespace PririVel.UIControl2D
             // This is the inverse of getGripCenterPosition. Pointer x 61 with offset 0 on a
             // 226-wide bar gives (61 - 10) / 206, about 0.248, so Value is about 24.8. Positions
             // past either end clamp to 0 or 1.
-            float ratio = (float)(e.X - gripDownPos.X - widthMargin) / (float)(ClientSize.Width - widthMargin * 2);
+            float ratio = (float)(e.X - gripDownPos.X - widthMargin) / (ClientSize.Width - widthMargin * 2);
             ratio = Math.Max(ratio, 0.0f);
             ratio = Math.Min(ratio, 1.0f);
 
@@ -288,12 +288,7 @@ namespace PririVel.UIControl2D
 
             // The 7-pixel hit radius is a little wider than the 5-pixel radius the grip is drawn
             // with.
-            if (Math.Sqrt((e.X - gripPos.X) * (e.X - gripPos.X) + (e.Y - gripPos.Y) * (e.Y - gripPos.Y)) < 7)
-            {
-                return true;
-            }
-
-            return false;
+            return Math.Sqrt((e.X - gripPos.X) * (e.X - gripPos.X) + (e.Y - gripPos.Y) * (e.Y - gripPos.Y)) < 7;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace PririVel.UIControl2D
     {
         String label = "SliderBar";
         int labelHeight = 12;
-        Font dFont = new Font(FontFamily.GenericSansSerif, 9);
+        Font labelFont = new Font(FontFamily.GenericSansSerif, 9);
         int decimalPlaces = 2;
         private ViewValueTransform valueTransform;
 
@@ -24,7 +24,7 @@ namespace PririVel.UIControl2D
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) dFont.Dispose();
+            if (disposing) labelFont.Dispose();
             base.Dispose(disposing);
         }
 
@@ -104,7 +104,7 @@ namespace PririVel.UIControl2D
 
 
 
-            g.DrawString(label + " : " + valueText, dFont, Brushes.Black, new PointF(3, 2));
+            g.DrawString(label + " : " + valueText, labelFont, Brushes.Black, new PointF(3, 2));
         }
 
         protected override Point getGripCenterPosition()
