@@ -44,9 +44,9 @@ namespace Lanrovia.Common.UI
             // expressions or null.
             cbLang.DropDownStyle = ComboBoxStyle.DropDownList;
             //使用可能な言語を取得してコンボボックスに詰めていく。
-            foreach (string exp in LanroviaUIResourceManager.EnumLanguageSettings())
+            foreach (string langKey in LanroviaUIResourceManager.EnumLanguageSettings())
             {
-                cbLang.Items.Add(LanroviaUIResourceManager.GetLanguageExpression(exp));
+                cbLang.Items.Add(LanroviaUIResourceManager.GetLanguageExpression(langKey));
             }
             //現在の設定を選択しておく。
             cbLang.SelectedItem = LanroviaUIResourceManager.CurrentLanguageExpression;
@@ -55,11 +55,11 @@ namespace Lanrovia.Common.UI
         private void bOK_Click(object sender, EventArgs e)
         {
 
-            string no = LanroviaUIResourceManager.GetText("OMP_FormChangeLang_NeedReboot");
-            string q = LanroviaUIResourceManager.GetText("OMP_FormChangeLang_QEnd");
+            string needReboot = LanroviaUIResourceManager.GetText("OMP_FormChangeLang_NeedReboot");
+            string question = LanroviaUIResourceManager.GetText("OMP_FormChangeLang_QEnd");
 
             // Answering No leaves the dialog open with the selection unchanged.
-            DialogResult res = MessageBox.Show(this, no + "\r\n" + q, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+            DialogResult res = MessageBox.Show(this, needReboot + "\r\n" + question, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
             if (res == DialogResult.Yes)
             {
                 language = cbLang.SelectedItem.ToString();

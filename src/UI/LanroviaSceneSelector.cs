@@ -184,7 +184,6 @@ namespace Lanrovia.Common.UI
             // 330-pixel width and 160x120 cells give 2 columns. Index 3 then lands at column 1,
             // row 1, which is (160, 120), and a scroll Value of 50 moves it to (160, 70).
             int columnCount = Math.Max(1, picMainScreen.ClientSize.Width / selectorSize.Width);
-            int rowCount = picMainScreen.ClientSize.Height / columnCount;
 
             int ofsX = index % columnCount;
             int ofsY = index / columnCount;
@@ -212,7 +211,6 @@ namespace Lanrovia.Common.UI
             if (imgAspect > sclAspect)
             {
                 float margin = selectorRegion.Width - 16;
-                float scaling = margin / baseImageSize.Width;
 
                 imgRect.Width = (int)(margin);
                 imgRect.Height = (int)(margin / imgAspect);
@@ -222,7 +220,6 @@ namespace Lanrovia.Common.UI
             else
             {
                 float margin = selectorRegion.Height - 16;
-                float scaling = margin / baseImageSize.Height;
 
                 imgRect.Height = (int)(margin);
                 imgRect.Width = (int)(margin * imgAspect);

@@ -282,14 +282,13 @@ namespace Lanrovia.Common.UI
         public static string[] EnumLanguageSettings()
         {
             var dirs = Directory.GetDirectories(MultiLangResourceDirectiory);
-            var dics = new List<string>();
+            var languages = new List<string>();
             foreach (var d in dirs)
             {
                 var key = Path.GetFileName(d);
-                var path = GetLangTextFilePath(key);
-                dics.Add(key);
+                languages.Add(key);
             }
-            return dics.ToArray();
+            return languages.ToArray();
         }       
 
         /// <summary>
