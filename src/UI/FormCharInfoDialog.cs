@@ -243,18 +243,18 @@ namespace Lanrovia.Common.UI
         private string GetLicenseName(string name)
         {
             //名前をきれいに変更する。
-            Dictionary<string, string> ren = new Dictionary<string, string>();
-            ren.Add("CC0", "Copyright wavier (CC0)");
-            ren.Add("CC_BY", "Creative Commons CC BY License(CC_BY)");
-            ren.Add("CC_BY_NC", "Creative Commons CC BY NC License(CC_BY_NC)");
-            ren.Add("CC_BY_SA", "Creative Commons CC BY SA License(CC_BY_SA)");
-            ren.Add("CC_BY_NC_SA", "Creative Commons CC BY NC SA License(CC_BY_NC_SA)");
-            ren.Add("CC_BY_ND", "Creative Commons CC BY ND License(CC_BY_ND)");
-            ren.Add("CC_BY_NC_ND", "Creative Commons CC BY NC ND License(CC_BY_NC_ND)");
+            Dictionary<string, string> licenseNames = new Dictionary<string, string>();
+            licenseNames.Add("CC0", "Copyright wavier (CC0)");
+            licenseNames.Add("CC_BY", "Creative Commons CC BY License(CC_BY)");
+            licenseNames.Add("CC_BY_NC", "Creative Commons CC BY NC License(CC_BY_NC)");
+            licenseNames.Add("CC_BY_SA", "Creative Commons CC BY SA License(CC_BY_SA)");
+            licenseNames.Add("CC_BY_NC_SA", "Creative Commons CC BY NC SA License(CC_BY_NC_SA)");
+            licenseNames.Add("CC_BY_ND", "Creative Commons CC BY ND License(CC_BY_ND)");
+            licenseNames.Add("CC_BY_NC_ND", "Creative Commons CC BY NC ND License(CC_BY_NC_ND)");
 
-            if (ren.ContainsKey(name))
+            if (licenseNames.ContainsKey(name))
             {
-                return ren[name];
+                return licenseNames[name];
             }
             return name;
         }
