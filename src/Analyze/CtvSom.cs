@@ -173,10 +173,9 @@ namespace Lanrovia.Common.Analyze
                     case InitialNeuronType.Gradient:
 
                         var loc = neu.Location;
-                        var cent = gridCenter;
                         double max = maxDist/2.0;
-                        var tmp = new PointF(loc.X - cent.X, loc.Y - cent.Y);
-                        double dist = Math.Sqrt(tmp.X * tmp.X + tmp.Y * tmp.Y);
+                        var offset = new PointF(loc.X - gridCenter.X, loc.Y - gridCenter.Y);
+                        double dist = Math.Sqrt(offset.X * offset.X + offset.Y * offset.Y);
                         // Distance is scaled by half of maxDist and flipped, so the value is 1 at
                         // gridCenter, 0 at maxDist/2 away and negative beyond; with maxDist 20, a
                         // neuron 5 units from the center gets 1 - 5/10 = 0.5, which is passed to

@@ -197,24 +197,24 @@ namespace Lanrovia.Common.Analyze
         /// </summary>
         public Perceptron(TextReader tr)
         {
-            var del = tr.ReadLine().Split(',');
-            Initialize(int.Parse(del[0]), int.Parse(del[1]), int.Parse(del[2]));
+            var fields = tr.ReadLine().Split(',');
+            Initialize(int.Parse(fields[0]), int.Parse(fields[1]), int.Parse(fields[2]));
             foreach (var neuron in InnerLayer)
             {
-                del = tr.ReadLine().Split(',');
-                neuron.V = double.Parse(del[0], CultureInfo.InvariantCulture);
+                fields = tr.ReadLine().Split(',');
+                neuron.V = double.Parse(fields[0], CultureInfo.InvariantCulture);
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    neuron[i].Weight = double.Parse(del[i + 1], CultureInfo.InvariantCulture);
+                    neuron[i].Weight = double.Parse(fields[i + 1], CultureInfo.InvariantCulture);
                 }
             }
             foreach (var neuron in OutputLayer)
             {
-                del = tr.ReadLine().Split(',');
-                neuron.V = double.Parse(del[0], CultureInfo.InvariantCulture);
+                fields = tr.ReadLine().Split(',');
+                neuron.V = double.Parse(fields[0], CultureInfo.InvariantCulture);
                 for (int i = 0; i < neuron.InputCount; i++)
                 {
-                    neuron[i].Weight = double.Parse(del[i + 1], CultureInfo.InvariantCulture);
+                    neuron[i].Weight = double.Parse(fields[i + 1], CultureInfo.InvariantCulture);
                 }
             }
         }
